@@ -100,7 +100,7 @@ public class DxPropertyGridHelper
         bool readOnly,
         Func<T> getter,
         Action<T> setter, 
-        Object _prop = null)
+        Object editor = null)
     {
         // The getter runs once here; the grid shows this snapshot, not a live value.
         T currentVal = getter();
@@ -118,11 +118,11 @@ public class DxPropertyGridHelper
         };
 
         // If we have an object with attributes, apply them here.
-        if (_prop != null)
+        if (editor != null)
         {
-            // Looks up a property with the same name on _prop, so attributes such as editors or
+            // Looks up a property with the same name on editor, so attributes such as editors or
             // converters carry over only when the names match exactly.
-            var propInfo = _prop.GetType().GetProperty(name);
+            var propInfo = editor.GetType().GetProperty(name);
             var attr = propInfo != null
                 ? propInfo.GetCustomAttributes(true).OfType<Attribute>().ToArray()
                 : new System.Attribute[] { };

@@ -1000,7 +1000,7 @@ namespace xWaveSimulator
                         MsData    =  Native.ReadMiniSeed(MSpath);
                         semaphore.Release();
                         
-                        if (MsData.Length == 0)
+                        if (MsData == null || MsData.Length == 0)
                         {
                             Console.WriteLine($"Sensor[{sensorList[sensorIndex].UID}] → Message: cannot read Miniseed sim file.\nEnding sensor simulation task...");
                             sensorList[sensorIndex].Simulation.Cmd_Stop = true;
@@ -1078,9 +1078,8 @@ namespace xWaveSimulator
                 // ==============================================================================
                 var ack = new byte[13];
                 // The reply is exactly 13 ASCII bytes, and byte 8 is the '?' between the brackets,
-                // replaced by 0xFF as the reply code. The same array is reused for every later
-                // ACK, so each reply string must stay 13 characters: a longer one makes CopyTo
-                // throw, and a shorter one leaves old bytes behind.
+                // replaced by 0xFF as the reply code. Every later ACK gets an array of its own,
+                // since a queued message still holds its payload until it is sent.
                 var reply = "ACK /D=[?] OK";
                 System.Text.Encoding.ASCII.GetBytes(reply).CopyTo(ack, 0);
                 ack[8] = 0xFF;
@@ -1170,7 +1169,7 @@ namespace xWaveSimulator
                         sensorList[sensorIndex].Simulation.Received_CMD_ZERO = false;
                         // Respond ACK with reply code 0 (success)
                         reply = "ACK /0=[?] OK";
-                        System.Text.Encoding.ASCII.GetBytes(reply).CopyTo(ack, 0);
+                        ack = System.Text.Encoding.ASCII.GetBytes(reply);
                         ack[8] = 0xFF; // matches the response code used in CMD/D
                         if (sensorList[sensorIndex].Simulation.Cmd_Stop) break;
                         var ackMsg0 = new MqttApplicationMessageBuilder()
@@ -1188,7 +1187,7 @@ namespace xWaveSimulator
                         sensorList[sensorIndex].Simulation.Received_CMD_ONE = false;
                         // Respond ACK with reply code 0 (success)
                         reply = "ACK /1=[?] OK";
-                        System.Text.Encoding.ASCII.GetBytes(reply).CopyTo(ack, 0);
+                        ack = System.Text.Encoding.ASCII.GetBytes(reply);
                         ack[8] = 0xFF; // matches the response code used in CMD/D
                         if (sensorList[sensorIndex].Simulation.Cmd_Stop) break;
                         var ackMsg0 = new MqttApplicationMessageBuilder()
@@ -1205,7 +1204,7 @@ namespace xWaveSimulator
                         sensorList[sensorIndex].Simulation.Received_CMD_T = false;
                         // Respond ACK with reply code 0 (success)
                         reply = "ACK /T=[?] OK";
-                        System.Text.Encoding.ASCII.GetBytes(reply).CopyTo(ack, 0);
+                        ack = System.Text.Encoding.ASCII.GetBytes(reply);
                         ack[8] = 0xFF; // matches the response code used in CMD/D
                         if (sensorList[sensorIndex].Simulation.Cmd_Stop) break;
                         var ackMsg1 = new MqttApplicationMessageBuilder()
@@ -1221,7 +1220,7 @@ namespace xWaveSimulator
                         sensorList[sensorIndex].Simulation.Received_CMD_SIX = false;
                         // Respond ACK with reply code 0 (success)
                         reply = "ACK /6=[?] OK";
-                        System.Text.Encoding.ASCII.GetBytes(reply).CopyTo(ack, 0);
+                        ack = System.Text.Encoding.ASCII.GetBytes(reply);
                         ack[8] = 0xFF; // matches the response code used in CMD/D
                         if (sensorList[sensorIndex].Simulation.Cmd_Stop) break;
                         var ackMsg6 = new MqttApplicationMessageBuilder()
@@ -1982,7 +1981,7 @@ namespace xWaveSimulator
                 btnStart.Image = xWaveSimulator.Properties.Resources.Stop_32;
                 notifyIcon1.Icon = xWaveSimulator.Properties.Resources.Simulator_Logo_32_Started;
                 notifyIcon1.Text = "Dorberen Device Simulator - Streaming";
-                obsHelper.SetReadOnlyLevels(true, level: 2);
+                obsHelper.SetReadOnlyLevels(true, maxLevels: 2);
                 StartedSimulation_BlockUI(false);
                 ledIndicator.BackColor = System.Drawing.Color.LightGreen;
                 statusLabel.Text = "Streaming";
@@ -1996,7 +1995,7 @@ namespace xWaveSimulator
                 btnStart.Image = xWaveSimulator.Properties.Resources.Start_32;
                 notifyIcon1.Icon = xWaveSimulator.Properties.Resources.Simulator_Logo_32_Stopped;
                 notifyIcon1.Text = "Dorberen Device Simulator - Stopped";
-                obsHelper.SetReadOnlyLevels(false, level: 2);
+                obsHelper.SetReadOnlyLevels(false, maxLevels: 2);
                 StartedSimulation_BlockUI(true);
                 ledIndicator.BackColor = System.Drawing.Color.LightCoral;
                 statusLabel.Text = "Stopped";
@@ -2510,7 +2509,7 @@ namespace xWaveSimulator
                 string jsonStr = System.IO.File.Exists(dxmPath) ? System.IO.File.ReadAllText(dxmPath) : null;
                 if (jsonStr != null)
                 {
-                    var meta = System.Text.Json.JsonSerializer.Deserialize<Dxm>(jsonStr);
+                    var meta = System.Text.Json.JsonSerializer.Deserialize<dxmMetaData>(jsonStr);
                     if (meta != null)
                     {
                         Console.WriteLine("Simulation file have scaling metadata (dxm).");
@@ -2528,7 +2527,7 @@ namespace xWaveSimulator
                 }
                 MiniSeedData[] MsData = null;
                 MsData = Native.ReadMiniSeed(filePath);
-                if (MsData.Length == 0)
+                if (MsData == null || MsData.Length == 0)
                 {
                     MessageBox.Show("Error reading Miniseed File.");
                     return false;
@@ -3273,7 +3272,7 @@ namespace xWaveSimulator
             Icon = xWaveSimulator.Properties.Resources.Simulator_Logo_32;
             Margin = new Padding(6);
             Name = "Form1";
-            StartPosition = FormStartPosition.CenterScreen;
+            StartPosition = FormStartPosition.Manual;
             Text = "Dorberen Device Simulator";
             RootElement.ApplyShapeToControl = true;
             FormClosing += Form1_FormClosing;

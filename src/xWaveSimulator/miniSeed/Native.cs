@@ -209,7 +209,7 @@ namespace xWaveSimulator.miniSeed
             }
 
             var ret = 0;
-            var pMsr = nint.Zero;
+            var pMsr = IntPtr.Zero;
 
             // Dictionary Key: SourceName; Value: Data
             var dic = new Dictionary<string, MiniSeedData>();
@@ -226,8 +226,8 @@ namespace xWaveSimulator.miniSeed
                 }
 
                 var datalength = 0;
-                var pData = nint.Zero;
-                var strPtr = nint.Zero;
+                var pData = IntPtr.Zero;
+                var strPtr = IntPtr.Zero;
                 var samprate = 0.0;
                 Int64 startTime = 0;
 
@@ -238,7 +238,7 @@ namespace xWaveSimulator.miniSeed
 
                 // Records without samples are skipped; their name buffer has already been freed
                 // above.
-                if (datalength <= 0 || pData == nint.Zero)
+                if (datalength <= 0 || pData == IntPtr.Zero)
                 {
                     continue;
                 }

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using xWaveSimulator;
+
+namespace xWaveSimulator.Tests
+{
+    /// <summary>
+    /// The program as a user starts it: Program.Main on its own UI thread, with mosquitto on
+    /// localhost and the server stand-in connected to it. Shared by every test, one at a time.
+    /// </summary>
+    public sealed class Simulator : IDisposable
+    {
+        public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        public static readonly string Data = Path.Combine(Repo, "tests/data");
+        public readonly string WorkDir = Path.Combine(Path.GetTempPath(), "xwsim-" + Guid.NewGuid().ToString("N"));
+        public Form1 Form;
+        public Process Broker;
+        public Process Voyager;
+        public readonly ConcurrentQueue<string> VoyagerLines = new ConcurrentQueue<string>();
+
+        public Simulator()
+        {
+            Directory.CreateDirectory(WorkDir);
+            if (!BrokerListens())
+                StartBroker();
+            StartVoyager();
+
+            // What an earlier run left behind: a saved broker and the last session.
+            string appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DeviceSimulator");
+            Directory.CreateDirectory(appData);
+            File.WriteAllText(Path.Combine(appData, "brokers.txt"), "localhost\n");
+            string session = Path.Combine(WorkDir, "last.sim");
+            SerializerHelpers.SerializeToFile(new SimulationSession { Broker = "localhost", Sensors = { NewSensor("LAST0000000001") } }, session);
+            SetSetting("SimSession", session);
+            SetSetting("AutoStartOnBoot", false);
+            SetSetting("LogAutoScrool", true);
+            SetSetting("UIInterface", "Light_Dorberen2024");
+
+            var ui = new Thread(() => typeof(Form1).Assembly.GetType("xWaveSimulator.Program")
+                .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            // Console keeps the log writer inside a synchronized wrapper.
+            Func<object> writer = () => Console.Out.GetType().GetField("_out", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(Console.Out);
+            WaitFor(() => writer() is TextBoxWriter, 20, "Form1 was not created");
+            Form = (Form1)((Control)typeof(TextBoxWriter).GetField("_box", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(writer())).FindForm();
+            WaitFor(() => Log.Contains("Ready!"), 10, "DoAutoStart did not run");
+        }
+
+        public void Dispose()
+        {
+            try { Voyager?.Kill(); } catch (Exception) { }
+            try { Broker?.Kill(); } catch (Exception) { }
+        }
+
+        public static bool BrokerListens()
+        {
+            try
+            {
+                using (new TcpClient("localhost", 1883)) return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        public void StartBroker()
+        {
+            Broker = Process.Start(new ProcessStartInfo("mosquitto", "-p 1883") { UseShellExecute = false });
+            WaitFor(BrokerListens, 10, "mosquitto did not start");
+        }
+
+        private void StartVoyager()
+        {
+            var psi = new ProcessStartInfo("dotnet", $"\"{Repo}/stubs/Voyager/bin/Debug/net10.0/Voyager.dll\" localhost")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            Voyager = Process.Start(psi);
+            Voyager.OutputDataReceived += (s, e) => { if (e.Data != null) VoyagerLines.Enqueue(e.Data); };
+            Voyager.BeginOutputReadLine();
+            WaitFor(() => VoyagerLines.Contains("READY"), 20, "the server stand-in did not connect");
+        }
+
+        /// <summary>
+        /// A sensor as Add Sensor makes it.
+        /// </summary>
+        public static Sensor NewSensor(string uid, StreamType stream = StreamType.Uncompressed, DataSimType data = DataSimType.SineWave)
+        {
+            var sensor = new Sensor { UID = uid, NumberOfChannels = 3, DeviceType = Sensortype.xWave, Streamtype = stream, Datasimtype = data };
+            for (int i = 0; i < 3; i++)
+                sensor.Channels.Add(new Channel { SPS = 200, Scale = 1, SineGen = new Singen { Amplitude = 300, Frequency = 1.67, Timeroll = 1 } });
+            return sensor;
+        }
+
+        public static void WaitFor(Func<bool> condition, double seconds, string what) => WaitFor(condition, seconds, () => what);
+
+        public static void WaitFor(Func<bool> condition, double seconds, Func<string> what)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException(what());
+                Thread.Sleep(20);
+            }
+        }
+
+        public static object Setting(string name)
+        {
+            var settings = typeof(Form1).Assembly.GetType("xWaveSimulator.Properties.Settings");
+            return settings.GetProperty(name).GetValue(settings.GetProperty("Default").GetValue(null));
+        }
+
+        public static void SetSetting(string name, object value)
+        {
+            var settings = typeof(Form1).Assembly.GetType("xWaveSimulator.Properties.Settings");
+            var def = settings.GetProperty("Default").GetValue(null);
+            settings.GetProperty(name).SetValue(def, value);
+            settings.GetMethod("Save").Invoke(def, null);
+        }
+
+        public void Ui(Action action) => Form.Invoke(action);
+
+        public T Ui<T>(Func<T> func) => (T)Form.Invoke(func);
+
+        /// <summary>
+        /// A private field of Form1 by name, read on the UI thread.
+        /// </summary>
+        public T Get<T>(string field) => Ui(() => (T)typeof(Form1).GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).GetValue(Form));
+
+        public object Call(string method, params object[] args) => Ui(() => typeof(Form1).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(Form, args));
+
+        public string Log => Ui(() => Get<Control>("logTextBox").Text);
+
+        /// <summary>
+        /// Starts an action that may open a modal window, without waiting for it.
+        /// </summary>
+        public void Begin(Action action) => Form.BeginInvoke(action);
+
+        /// <summary>
+        /// Waits for an open window of type T (a dialog or a message box) and hands it over.
+        /// </summary>
+        public Form WaitForWindow(Func<Form, bool> match, double seconds = 10)
+        {
+            Form found = null;
+            WaitFor(() => (found = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f)))) != null, seconds, "no such window opened");
+            return found;
+        }
+
+        public T WaitForDialog<T>() where T : Form => (T)WaitForWindow(f => f is T);
+
+        /// <summary>
+        /// Waits for a message box, answers it and returns its text.
+        /// </summary>
+        public string AnswerMessageBox(DialogResult answer = DialogResult.OK)
+        {
+            var box = WaitForWindow(f => f.GetType().Name == "MessageBoxForm");
+            string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            Ui(() => box.DialogResult = answer);
+            return text;
+        }
+
+        private object Field(string name) => typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+
+        /// <summary>
+        /// Clicks a menu item or toolbar button of Form1 by its field name, without waiting.
+        /// </summary>
+        public void Click(string item) => Begin(() =>
+        {
+            object target = Field(item);
+            target.GetType().GetMethod("PerformClick", Type.EmptyTypes).Invoke(target, null);
+        });
+
+        public string Text(string item) => Ui(() => (string)Field(item).GetType().GetProperty("Text").GetValue(Field(item)));
+
+        public void SetText(string item, string value) => Ui(() => Field(item).GetType().GetProperty("Text").SetValue(Field(item), value));
+
+        public void Connect()
+        {
+            if (Text("btnConnect") == "Disconnect")
+                return;
+            SetText("cbBroker", "localhost");
+            Click("btnConnect");
+            WaitFor(() => Text("btnConnect") == "Disconnect", 20, "the simulator did not connect");
+        }
+
+        public void StartStreaming()
+        {
+            Connect();
+            WaitFor(() => Form.SimulationEnded, 20, "an earlier simulation did not end");
+            Click("btnStart");
+            WaitFor(() => Text("btnStart") == "Stop", 10, "streaming did not start");
+        }
+
+        public void StopStreaming()
+        {
+            if (Text("btnStart") == "Stop")
+                Click("btnStart");
+            WaitFor(() => Text("btnStart") == "Start" && Form.SimulationEnded, 20, "streaming did not stop");
+        }
+
+        /// <summary>
+        /// Puts these sensors in the simulation, as an opened session would.
+        /// </summary>
+        public void SetSensors(params Sensor[] sensors)
+        {
+            Ui(() =>
+            {
+                Form.sensorList = sensors.ToList();
+                Form.numberOfSensors = (uint)sensors.Length;
+            });
+            Call("SetDataToComponents", Form.obsProperties, Get<DxPropertyGridHelper>("obsHelper"));
+        }
+
+        /// <summary>
+        /// Lines the server stand-in printed since the mark, as taken by Mark.
+        /// </summary>
+        public int Mark() => VoyagerLines.Count;
+
+        public List<string> VoyagerSince(int mark) => VoyagerLines.Skip(mark).ToList();
+
+        public string WaitForVoyager(int mark, Func<string, bool> match, double seconds = 20)
+        {
+            string line = null;
+            WaitFor(() => (line = VoyagerSince(mark).FirstOrDefault(match)) != null, seconds,
+                () => "the server stand-in did not see it; it saw:\n" + string.Join("\n", VoyagerSince(mark).Take(40)));
+            return line;
+        }
+
+        public void SendToVoyager(string line) => Voyager.StandardInput.WriteLine(line);
+    }
+
+    [CollectionDefinition("Simulator")]
+    public class SimulatorCollection : ICollectionFixture<Simulator>
+    {
+    }
+}

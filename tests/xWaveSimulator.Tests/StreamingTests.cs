@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace xWaveSimulator.Tests
+{
+    [Collection("Simulator")]
+    public class StreamingTests
+    {
+        private readonly Simulator sim;
+
+        public StreamingTests(Simulator sim)
+        {
+            this.sim = sim;
+            sim.StopStreaming();
+        }
+
+        private static int Field(string line, string name) => int.Parse(line.Split(' ').First(w => w.StartsWith(name + "=")).Substring(name.Length + 1));
+
+        /// <summary>
+        /// Job 11: announcement, CMD D, time sync and CMD 1, then one packet a second with the
+        /// header Form1 writes and the sine samples; a heartbeat every 5 s; Stop ends the tasks.
+        /// </summary>
+        [Fact]
+        public void HandshakeThenUncompressedSinePackets()
+        {
+            sim.SetSensors(Simulator.NewSensor("SINE000000001"));
+            int mark = sim.Mark();
+            sim.StartStreaming();
+            sim.WaitForVoyager(mark, l => l == "ANNOUNCE SINE000000001 compression=0 channels=3 sps=200,200,200");
+            sim.WaitForVoyager(mark, l => l == "ACK SINE000000001 D");
+            sim.WaitForVoyager(mark, l => l == "PING SINE000000001 8 last=1");
+            sim.WaitForVoyager(mark, l => l == "ACK SINE000000001 1");
+            string first = sim.WaitForVoyager(mark, l => l.StartsWith("DATA SINE000000001 "));
+            Assert.Equal(2407, Field(first, "length"));
+            Assert.Equal(2419, Field(first, "bytes"));
+            Assert.InRange(Field(first, "time"), DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            // Timeroll starts at 1: 300·sin(2π·n·1.67/200) for n = 1..4, truncated.
+            var expected = string.Join(",", Enumerable.Range(1, 4).Select(n => (int)(300 * Math.Sin(2 * Math.PI * n * 1.67 / 200))));
+            Assert.EndsWith($"samples={expected}|{expected}|{expected}", first);
+            string second = sim.WaitForVoyager(mark, l => l.StartsWith("DATA SINE000000001 ") && l != first);
+            Assert.Equal((Field(first, "counter") + 1) % 256, Field(second, "counter"));
+            Assert.Equal(Field(first, "time") + 1, Field(second, "time"));
+            Assert.EndsWith("\"00000000\"]}", sim.WaitForVoyager(mark, l => l.StartsWith("HB SINE000000001 "), 8).Replace(" ", ""));
+            Assert.Equal("Streaming", sim.Get<object>("statusLabel").GetType().GetProperty("Text").GetValue(sim.Get<object>("statusLabel")));
+
+            sim.StopStreaming();
+            Assert.Contains("Simulator → All sensors ended simulation.", sim.Log);
+        }
+
+        /// <summary>
+        /// Job 11: a compressed brown-noise packet holds every sample of the second, differences
+        /// zigzag-coded as LEB128 varints, as the layout in xWaveCcode.c says.
+        /// </summary>
+        [Fact]
+        public void CompressedBrownNoisePacketsDecode()
+        {
+            sim.SetSensors(Simulator.NewSensor("NOISE00000001", StreamType.Compressed, DataSimType.BrownNoise));
+            using (var sub = new Subscriber("Cmd/FD/private/datastream/NOISE00000001"))
+            {
+                int mark = sim.Mark();
+                sim.StartStreaming();
+                sim.WaitForVoyager(mark, l => l == "ANNOUNCE NOISE00000001 compression=3 channels=3 sps=200,200,200");
+                byte[] packet = sub.Next(20);
+                int length = BitConverter.ToInt32(packet, 6);
+                Assert.Equal(packet.Length - 12, length);
+                Assert.Equal((length - 7) & 0xFFFF, BitConverter.ToUInt16(packet, 13));
+                var samples = Decode(packet, 19);
+                Assert.Equal(600, samples.Count);
+                // The walk steps at most 1 from one sample to the next before truncation.
+                for (int i = 1; i < 200; i++)
+                    Assert.InRange(samples[i] - samples[i - 1], -2, 2);
+            }
+        }
+
+        public static List<int> Decode(byte[] data, int offset)
+        {
+            var samples = new List<int>();
+            long previous = 0;
+            int i = offset;
+            while (i < data.Length)
+            {
+                ulong zigzag = 0;
+                int shift = 0;
+                byte b;
+                do
+                {
+                    b = data[i++];
+                    zigzag |= (ulong)(b & 0x7F) << shift;
+                    shift += 7;
+                } while ((b & 0x80) != 0);
+                previous += (long)(zigzag >> 1) ^ -(long)(zigzag & 1);
+                samples.Add((int)previous);
+            }
+            return samples;
+        }
+
+        /// <summary>
+        /// Job 11: CMD 0 pauses the data and CMD 1 resumes it; T and 6 are acknowledged; a
+        /// Missing request is answered with its number.
+        /// </summary>
+        [Fact]
+        public void CommandsAreAcknowledgedAndMissingAnswered()
+        {
+            sim.SetSensors(Simulator.NewSensor("CMDS00000001"));
+            int mark = sim.Mark();
+            sim.StartStreaming();
+            sim.WaitForVoyager(mark, l => l.StartsWith("DATA CMDS00000001 "));
+
+            mark = sim.Mark();
+            sim.SendToVoyager("0");
+            sim.WaitForVoyager(mark, l => l == "ACK CMDS00000001 0");
+            Simulator.WaitFor(() => sim.Log.Contains("Sensor[CMDS00000001] → Datastream: STOPPED from Voyager (CMD0)!"), 5, "data did not pause");
+            int paused = sim.Mark();
+            System.Threading.Thread.Sleep(1500);
+            Assert.DoesNotContain(sim.VoyagerSince(paused), l => l.StartsWith("DATA CMDS00000001 "));
+
+            sim.SendToVoyager("1");
+            sim.WaitForVoyager(paused, l => l == "ACK CMDS00000001 1");
+            sim.WaitForVoyager(paused, l => l.StartsWith("DATA CMDS00000001 "));
+
+            sim.SendToVoyager("T");
+            sim.SendToVoyager("6");
+            sim.SendToVoyager("Missing 1234");
+            sim.WaitForVoyager(paused, l => l == "ACK CMDS00000001 T");
+            sim.WaitForVoyager(paused, l => l == "ACK CMDS00000001 6");
+            sim.WaitForVoyager(paused, l => l == "MISSING CMDS00000001 1234");
+        }
+    }
+}
