@@ -114,6 +114,7 @@ namespace xWaveSimulator
         private RadMenuItem rcmDuplicate;
         private RadMenuSeparatorItem toolStripSeparator4;
         private RadMenuItem rcuDelete;
+        private RadMenuItem rcmSettings;
         private NotifyIcon notifyIcon1;
         private ContextMenuStrip ctxTrayMenu;
         private ToolStripMenuItem mnuTrayShow;
@@ -2421,6 +2422,7 @@ namespace xWaveSimulator
                     sensorList[gSelectedSensorIndex].TypeInHB = newType;
                     sensorList[gSelectedSensorIndex].Alarming = f.cb_Alarming.Text;
                     sensorList[gSelectedSensorIndex].GSM = (f.cb_GSM.Checked) ? "1" : "0";
+                    SetDataToComponents(obsProperties, obsHelper);
                 }
             }
         }
@@ -2880,6 +2882,7 @@ namespace xWaveSimulator
             rcmDuplicate = new RadMenuItem();
             toolStripSeparator4 = new RadMenuSeparatorItem();
             rcuDelete = new RadMenuItem();
+            rcmSettings = new RadMenuItem();
             notifyIcon1 = new NotifyIcon(components);
             ctxTrayMenu = new ContextMenuStrip(components);
             mnuTrayShow = new ToolStripMenuItem();
@@ -3158,7 +3161,7 @@ namespace xWaveSimulator
             // 
             // sensorsMenu
             // 
-            sensorsMenu.Items.AddRange(new RadItem[] { rcuCopy, toolStripSeparator3, rcmAdd, rcmDuplicate, toolStripSeparator4, rcuDelete });
+            sensorsMenu.Items.AddRange(new RadItem[] { rcuCopy, rcmSettings, toolStripSeparator3, rcmAdd, rcmDuplicate, toolStripSeparator4, rcuDelete });
             // 
             // rcuCopy
             // 
@@ -3193,6 +3196,12 @@ namespace xWaveSimulator
             rcuDelete.Name = "rcuDelete";
             rcuDelete.Text = "Delete This Sensor";
             rcuDelete.Click += rcuDelete_Click;
+            // 
+            // rcmSettings
+            // 
+            rcmSettings.Name = "rcmSettings";
+            rcmSettings.Text = "Device Settings";
+            rcmSettings.Click += mnuSensorSettings_Click;
             // 
             // notifyIcon1
             // 

@@ -53,14 +53,15 @@ namespace xWaveSimulator
             Write(value + NewLine);
         }
 
+        /// <summary>
+        /// AppendText moves the caret to the end, so with AutoScroll off it is put back.
+        /// </summary>
         private void Append(string value)
         {
+            int start = _box.SelectionStart;
             _box.AppendText(value);
-            if (AutoScroll)
-            {
-                _box.SelectionStart = _box.Text.Length;
-                _box.ScrollToCaret();
-            }
+            _box.SelectionStart = AutoScroll ? _box.Text.Length : start;
+            _box.ScrollToCaret();
         }
     }
 }

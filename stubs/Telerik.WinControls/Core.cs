@@ -84,10 +84,25 @@ namespace Telerik.WinControls
 
         private static void Paint(Control c, Color back, Color window, Color text, Color view, Color band)
         {
-            if (c is ToolStrip strip)
-                strip.RenderMode = ToolStripRenderMode.System;
             c.BackColor = c is TextBoxBase || c is ListControl ? window : back;
             c.ForeColor = text;
+            if (c is ToolStrip strip)
+            {
+                // Mono's ToolStrip hides the Control colours with its own, so they are set through
+                // the ToolStrip type; the system renderer paints them.
+                strip.RenderMode = ToolStripRenderMode.System;
+                strip.BackColor = back;
+                strip.ForeColor = text;
+                foreach (ToolStripItem item in strip.Items)
+                {
+                    item.ForeColor = text;
+                    if (item is ToolStripControlHost host)
+                        Paint(host.Control, back, window, text, view, band);
+                    if (item is ToolStripDropDownItem dropDownItem)
+                        Paint(dropDownItem.DropDown, back, window, text, view, band);
+                }
+                strip.Invalidate();
+            }
             if (c is PropertyGrid grid)
             {
                 grid.ViewBackColor = view;
@@ -99,17 +114,6 @@ namespace Telerik.WinControls
             }
             foreach (Control child in c.Controls)
                 Paint(child, back, window, text, view, band);
-            if (c is ToolStrip items)
-            {
-                foreach (ToolStripItem item in items.Items)
-                {
-                    item.ForeColor = text;
-                    if (item is ToolStripDropDownItem dropDownItem)
-                        Paint(dropDownItem.DropDown, back, window, text, view, band);
-                }
-                // Mono's tool strips do not repaint by themselves when their colour changes.
-                items.Invalidate();
-            }
         }
     }
 }

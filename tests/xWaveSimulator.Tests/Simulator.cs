@@ -227,6 +227,47 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
+        /// Selects a sensor's category row in the grid, as a click on it does.
+        /// </summary>
+        public void SelectSensor(int number) => Ui(() =>
+        {
+            var grid = Form.obsProperties.Controls.OfType<PropertyGrid>().Single();
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            grid.SelectedGridItem = root.GridItems.Cast<GridItem>().First(g => g.Label.StartsWith($"Sensor {number:D2}:"));
+        });
+
+        /// <summary>
+        /// A row of the grid by its path of names, e.g. "S01_Ch1", "SineGen", "Frequency".
+        /// </summary>
+        public Telerik.WinControls.UI.PropertyGridItem Row(params string[] path) => Ui(() =>
+        {
+            var item = Form.obsProperties.Items.First(i => i.Name == path[0]);
+            foreach (string name in path.Skip(1))
+                item = item.GridItems.First(i => i.Name == name);
+            return item;
+        });
+
+        /// <summary>
+        /// Changes a row's value as the user's edit in the grid does, without waiting.
+        /// </summary>
+        public void Edit(Telerik.WinControls.UI.PropertyGridItem row, object value) => Begin(() => row.Value = value);
+
+        /// <summary>
+        /// Answers the open file dialog with a path.
+        /// </summary>
+        public void AnswerFileDialog(string path)
+        {
+            var dialog = WaitForWindow(f => f.GetType().Name == "DialogForm");
+            Ui(() =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+            });
+        }
+
+        /// <summary>
         /// Lines the server stand-in printed since the mark, as taken by Mark.
         /// </summary>
         public int Mark() => VoyagerLines.Count;

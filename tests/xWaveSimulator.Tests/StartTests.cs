@@ -1,4 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -58,6 +62,55 @@ namespace xWaveSimulator.Tests
             Assert.StartsWith("v ", sim.Ui(() => picture.Controls[0].Text));
             sim.Ui(() => typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(picture, new object[] { EventArgs.Empty }));
             Simulator.WaitFor(() => sim.Ui(() => about.IsDisposed || !about.Visible), 10, "About did not close");
+        }
+
+        /// <summary>
+        /// Jobs 1 and 13: a later start reads the saved settings, reopens the last session and,
+        /// with Auto Start Simulation on, connects and streams by itself.
+        /// </summary>
+        [Fact]
+        public void RestartWithAutoStartStreamsByItself()
+        {
+            string home = Path.Combine(sim.WorkDir, "restart");
+            string session = Path.Combine(home, "auto.sim");
+            Directory.CreateDirectory(home);
+            SerializerHelpers.SerializeToFile(new SimulationSession { Broker = "localhost", Sensors = { Simulator.NewSensor("AUTO000000001") } }, session);
+            // Where Mono keeps the exe's user settings: the exe's name and a hash of its URL.
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xWaveSimulator.exe");
+            string hash;
+            using (var sha = SHA1.Create())
+                hash = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes("file://" + exe)).Select(b => b.ToString("x2")));
+            string config = Path.Combine(home, "xWaveSimulator", "xWaveSimulator.exe_Url_" + hash, "user.config");
+            Directory.CreateDirectory(Path.GetDirectoryName(config));
+            File.WriteAllText(config, $@"<?xml version=""1.0"" encoding=""utf-8""?>
+<configuration>
+  <configSections>
+    <sectionGroup name=""userSettings"" type=""System.Configuration.UserSettingsGroup, System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"">
+      <section name=""xWaveSimulator.Properties.Settings"" type=""System.Configuration.ClientSettingsSection, System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"" requirePermission=""false"" />
+    </sectionGroup>
+  </configSections>
+  <userSettings><xWaveSimulator.Properties.Settings>
+    <setting name=""SimSession"" serializeAs=""String""><value>{session}</value></setting>
+    <setting name=""AutoStartOnBoot"" serializeAs=""String""><value>True</value></setting>
+  </xWaveSimulator.Properties.Settings></userSettings>
+</configuration>");
+
+            int mark = sim.Mark();
+            var psi = new ProcessStartInfo("mono", $"\"{exe}\"") { UseShellExecute = false };
+            psi.EnvironmentVariables["XDG_DATA_HOME"] = home;
+            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+            using (var program = Process.Start(psi))
+            {
+                try
+                {
+                    sim.WaitForVoyager(mark, l => l.StartsWith("DATA AUTO000000001 "), 40);
+                    Assert.Contains("localhost", File.ReadAllText(Path.Combine(home, "DeviceSimulator", "brokers.txt")));
+                }
+                finally
+                {
+                    program.Kill();
+                }
+            }
         }
     }
 }

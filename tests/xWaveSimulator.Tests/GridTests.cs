@@ -1,0 +1,150 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace xWaveSimulator.Tests
+{
+    [Collection("Simulator")]
+    public class GridTests
+    {
+        private readonly Simulator sim;
+
+        public GridTests(Simulator sim)
+        {
+            this.sim = sim;
+            sim.StopStreaming();
+        }
+
+        /// <summary>
+        /// Job 7: a channel's sine is edited through its row, but a frequency out of range is
+        /// refused with the helper's message and the old value stays.
+        /// </summary>
+        [Fact]
+        public void FrequencyIsCheckedAndKept()
+        {
+            var sensor = Simulator.NewSensor("GRID00000001");
+            sim.SetSensors(sensor);
+            sim.Edit(sim.Row("S01_Ch2", "SineGen", "Frequency"), 600.0);
+            Assert.Equal("The value of Frequency must be between {-499.99} and {499.99}.", sim.AnswerMessageBox());
+            Assert.Equal(1.67, sensor.Channels[1].SineGen.Frequency);
+
+            sim.Edit(sim.Row("S01_Ch2", "SineGen", "Frequency"), 12.5);
+            Simulator.WaitFor(() => sensor.Channels[1].SineGen.Frequency == 12.5, 5, "the frequency was not set");
+            sim.Edit(sim.Row("S01_Ch2", "SPS"), (ushort)100);
+            Simulator.WaitFor(() => sensor.Channels[1].SPS == 100, 5, "the SPS was not set");
+        }
+
+        /// <summary>
+        /// Job 7: the channel count is checked (0..100) and the channels are rebuilt; the device,
+        /// stream and data types are set on the sensor.
+        /// </summary>
+        [Fact]
+        public void ChannelCountAndTypes()
+        {
+            var sensor = Simulator.NewSensor("GRID00000002");
+            sim.SetSensors(sensor);
+            sim.Edit(sim.Row("S01_NumChannels"), (byte)101);
+            Assert.Equal("The value of S01_NumChannels must be between {0} and {100}.", sim.AnswerMessageBox());
+            Assert.Equal(3, sensor.Channels.Count);
+
+            sim.Edit(sim.Row("S01_NumChannels"), (byte)5);
+            Simulator.WaitFor(() => sensor.Channels.Count == 5, 5, "the channels were not rebuilt");
+            Simulator.WaitFor(() => sim.Ui(() => sim.Form.obsProperties.Items.Any(i => i.Name == "S01_Ch5")), 5, "the grid does not show the new channels");
+
+            sim.Edit(sim.Row("S01_DeviceType"), Sensortype.pulse);
+            sim.Edit(sim.Row("S01_Streamtype"), StreamType.Compressed);
+            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.BrownNoise);
+            Simulator.WaitFor(() => sensor.Datasimtype == DataSimType.BrownNoise, 5, "the data type was not set");
+            Assert.Equal(Sensortype.pulse, sensor.DeviceType);
+            Assert.Equal(StreamType.Compressed, sensor.Streamtype);
+            Assert.Equal(5, sensor.Channels.Count);
+        }
+
+        /// <summary>
+        /// Job 7: while streaming the two upper levels are refused; channels fed from a file
+        /// cannot be edited at all.
+        /// </summary>
+        [Fact]
+        public void EditsRefusedWhileStreamingAndForFileChannels()
+        {
+            var sensor = Simulator.NewSensor("GRID00000003");
+            var fromFile = Simulator.NewSensor("GRID00000004");
+            fromFile.Datasimtype = DataSimType.DataFromFile;
+            sim.SetSensors(sensor, fromFile);
+            sim.Edit(sim.Row("S02_Ch1", "SineGen", "Amplitude"), 10.0);
+
+            sim.StartStreaming();
+            sim.Edit(sim.Row("S01_DeviceType"), Sensortype.pulse);
+            sim.Edit(sim.Row("S01_Ch1", "SPS"), (ushort)50);
+            sim.Ui(() => { });
+            System.Threading.Thread.Sleep(300);
+            sim.StopStreaming();
+            Assert.Equal(Sensortype.xWave, sensor.DeviceType);
+            Assert.Equal(200, sensor.Channels[0].SPS);
+            Assert.Equal(300, fromFile.Channels[0].SineGen.Amplitude);
+        }
+
+        /// <summary>
+        /// Job 7: Data From File with a miniSEED file takes its channels, SPS and the .dxm
+        /// calibration; a file that is not miniSEED is refused.
+        /// </summary>
+        [Fact]
+        public void DataFromMiniSeedFile()
+        {
+            var sensor = Simulator.NewSensor("FILE00000001");
+            sim.SetSensors(sensor);
+            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
+            sim.AnswerFileDialog(Path.Combine(Simulator.Data, "bad.mseed"));
+            Assert.Equal("Error reading Miniseed File.", sim.AnswerMessageBox());
+            Simulator.WaitFor(() => sensor.Datasimtype == DataSimType.SineWave, 5, "the sine did not come back");
+
+            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
+            sim.AnswerFileDialog(Path.Combine(Simulator.Data, "test.mseed"));
+            Simulator.WaitFor(() => sim.Ui(() => sim.Form.obsProperties.Items.Any(i => i.Name == "S01_StreamFilePath" && (string)i.Value != "")), 10, "the file was not taken");
+            Assert.Equal(FileTypes.Miniseed, sensor.FileTypeOpened);
+            Assert.Equal(new ushort[] { 100, 100, 100 }, sensor.Channels.Select(c => c.SPS));
+            Assert.Equal(new[] { 0.001, 0.002, 0.004 }, sensor.Channels.Select(c => c.Scale));
+            Assert.Equal(new[] { 0.5f, 1f, -1f }, sensor.Channels.Select(c => c.Offset));
+            Assert.Equal(10, sensor.Siminfo.SimLoopInSeconds);
+        }
+
+        /// <summary>
+        /// Job 7: Data From File with an ASCII file takes its channels, SPS and lengths.
+        /// </summary>
+        [Fact]
+        public void DataFromAsciiFile()
+        {
+            var sensor = Simulator.NewSensor("FILE00000002");
+            sim.SetSensors(sensor);
+            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
+            sim.AnswerFileDialog(Path.Combine(Simulator.Data, "test.ascii"));
+            Simulator.WaitFor(() => sensor.FileTypeOpened == FileTypes.Ascii && sensor.Channels.Count == 2, 10, "the file was not taken");
+            Assert.Equal(new ushort[] { 10, 10 }, sensor.Channels.Select(c => c.SPS));
+            Assert.Equal(new[] { 30, 30 }, sensor.Simulation.AsciiLength);
+            Assert.Equal(3, sensor.Siminfo.SimLoopInSeconds);
+            Assert.Equal(-16 * 134217727.0, sensor.AsciiBuffer[0][0]);
+        }
+
+        /// <summary>
+        /// Job 7: Expand all, then Collapse all.
+        /// </summary>
+        [Fact]
+        public void ExpandAndCollapseAll()
+        {
+            sim.SetSensors(Simulator.NewSensor("GRID00000005"));
+            sim.Click("btnExpandCollapse");
+            Simulator.WaitFor(() => sim.Ui(() => ChannelRow().Expanded), 5, "not expanded");
+            sim.Click("btnExpandCollapse");
+            Simulator.WaitFor(() => !sim.Ui(() => ChannelRow().Expanded), 5, "not collapsed");
+        }
+
+        private System.Windows.Forms.GridItem ChannelRow()
+        {
+            var grid = sim.Form.obsProperties.Controls.OfType<System.Windows.Forms.PropertyGrid>().Single();
+            var root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            return root.GridItems[0].GridItems.Cast<System.Windows.Forms.GridItem>().First(g => g.Label == "Channel 1");
+        }
+    }
+}
