@@ -23,6 +23,24 @@ namespace Telerik.WinControls.UI
             ThemeResolutionService.Apply(this);
             base.OnLoad(e);
         }
+
+        /// <summary>
+        /// Mono makes a hidden form's handle again only when the form is shown; a RadForm gets
+        /// its handle back at once, so that other threads can still Invoke on it from the tray.
+        /// </summary>
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            base.OnHandleDestroyed(e);
+            if (RecreatingHandle)
+                Application.Idle += Recreate;
+        }
+
+        private void Recreate(object sender, EventArgs e)
+        {
+            Application.Idle -= Recreate;
+            if (!IsHandleCreated && !IsDisposed)
+                CreateHandle();
+        }
     }
 
     /// <summary>

@@ -89,8 +89,9 @@ namespace Telerik.WinControls
             if (c is ToolStrip strip)
             {
                 // Mono's ToolStrip hides the Control colours with its own, so they are set through
-                // the ToolStrip type; the system renderer paints them.
-                strip.RenderMode = ToolStripRenderMode.System;
+                // the ToolStrip type. Mono's system renderer paints a bar's BackColor but draws no
+                // check marks, so drop-downs keep the professional one.
+                strip.RenderMode = strip is ToolStripDropDown ? ToolStripRenderMode.Professional : ToolStripRenderMode.System;
                 strip.BackColor = back;
                 strip.ForeColor = text;
                 foreach (ToolStripItem item in strip.Items)

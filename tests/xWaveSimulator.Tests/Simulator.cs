@@ -19,10 +19,13 @@ namespace xWaveSimulator.Tests
     /// </summary>
     public sealed class Simulator : IDisposable
     {
-        public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        public static readonly string Bin = Path.GetDirectoryName(typeof(Simulator).Assembly.Location);
+        public static readonly string Repo = Path.GetFullPath(Path.Combine(Bin, "../../../.."));
         public static readonly string Data = Path.Combine(Repo, "tests/data");
         public readonly string WorkDir = Path.Combine(Path.GetTempPath(), "xwsim-" + Guid.NewGuid().ToString("N"));
         public Form1 Form;
+        public string StartLog;
+        private readonly Thread _ui;
         public Process Broker;
         public Process Voyager;
         public readonly ConcurrentQueue<string> VoyagerLines = new ConcurrentQueue<string>();
@@ -45,20 +48,38 @@ namespace xWaveSimulator.Tests
             SetSetting("LogAutoScrool", true);
             SetSetting("UIInterface", "Light_Dorberen2024");
 
-            var ui = new Thread(() => typeof(Form1).Assembly.GetType("xWaveSimulator.Program")
+            _ui = new Thread(() => typeof(Form1).Assembly.GetType("xWaveSimulator.Program")
                 .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
+            _ui.SetApartmentState(ApartmentState.STA);
+            _ui.IsBackground = true;
+            _ui.Start();
             // Console keeps the log writer inside a synchronized wrapper.
             Func<object> writer = () => Console.Out.GetType().GetField("_out", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(Console.Out);
             WaitFor(() => writer() is TextBoxWriter, 20, "Form1 was not created");
             Form = (Form1)((Control)typeof(TextBoxWriter).GetField("_box", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(writer())).FindForm();
+            WaitFor(() => Form.IsHandleCreated, 10, "the window handle was not created");
             WaitFor(() => Log.Contains("Ready!"), 10, "DoAutoStart did not run");
+            StartLog = Log;
         }
 
+        /// <summary>
+        /// Ends the program through the tray's Exit, so that its threads are gone when the test
+        /// domain unloads.
+        /// </summary>
         public void Dispose()
         {
+            try
+            {
+                // Disconnected first: an MQTT event after the exit would wait for the UI thread
+                // for ever, and so would the unloading of the test domain.
+                StopStreaming();
+                if (Text("btnConnect") == "Disconnect")
+                    Click("btnConnect");
+                WaitFor(() => Text("btnConnect") == "Connect", 10, "not disconnected");
+                Ui(() => Get<ToolStripMenuItem>("mnuTrayExit").PerformClick());
+                _ui.Join(10000);
+            }
+            catch (Exception) { }
             try { Voyager?.Kill(); } catch (Exception) { }
             try { Broker?.Kill(); } catch (Exception) { }
         }
@@ -77,7 +98,7 @@ namespace xWaveSimulator.Tests
 
         public void StartBroker()
         {
-            Broker = Process.Start(new ProcessStartInfo("mosquitto", "-p 1883") { UseShellExecute = false });
+            Broker = Process.Start(new ProcessStartInfo("sh", "-c 'exec mosquitto -p 1883 > /dev/null 2>&1'") { UseShellExecute = false });
             WaitFor(BrokerListens, 10, "mosquitto did not start");
         }
 

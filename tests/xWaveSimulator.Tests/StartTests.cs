@@ -26,8 +26,8 @@ namespace xWaveSimulator.Tests
         [Fact]
         public void StartRunsInTheTrayWithTheLastSession()
         {
-            Assert.Contains("### Dorberen Device Simulator - Ready! ###", sim.Log);
-            Assert.Contains("Simulation loaded from:", sim.Log);
+            Assert.Contains("### Dorberen Device Simulator - Ready! ###", sim.StartLog);
+            Assert.Contains("Simulation loaded from:", sim.StartLog);
             Assert.False(sim.Ui(() => sim.Form.Visible));
             Assert.True(sim.Get<NotifyIcon>("notifyIcon1").Visible);
             Assert.Contains("localhost", sim.Ui(() => sim.Get<object>("cbBroker").GetType().GetProperty("Items").GetValue(sim.Get<object>("cbBroker")) as System.Collections.IEnumerable).Cast<object>().Select(o => o.ToString()));
@@ -48,6 +48,8 @@ namespace xWaveSimulator.Tests
             sim.Begin(() => sim.Form.Close());
             Simulator.WaitFor(() => !sim.Ui(() => sim.Form.Visible), 10, "the window did not hide");
             Assert.False(sim.Ui(() => sim.Form.IsDisposed));
+            // From the tray it still takes the broker's events on its UI thread.
+            Simulator.WaitFor(() => sim.Form.IsHandleCreated, 5, "the hidden window has no handle");
         }
 
         /// <summary>
@@ -76,7 +78,7 @@ namespace xWaveSimulator.Tests
             Directory.CreateDirectory(home);
             SerializerHelpers.SerializeToFile(new SimulationSession { Broker = "localhost", Sensors = { Simulator.NewSensor("AUTO000000001") } }, session);
             // Where Mono keeps the exe's user settings: the exe's name and a hash of its URL.
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xWaveSimulator.exe");
+            string exe = Path.Combine(Simulator.Bin, "xWaveSimulator.exe");
             string hash;
             using (var sha = SHA1.Create())
                 hash = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes("file://" + exe)).Select(b => b.ToString("x2")));

@@ -127,5 +127,54 @@ namespace xWaveSimulator.Tests
             sim.WaitForVoyager(paused, l => l == "ACK CMDS00000001 6");
             sim.WaitForVoyager(paused, l => l == "MISSING CMDS00000001 1234");
         }
+
+        private Sensor FromFile(string uid, string file)
+        {
+            var sensor = Simulator.NewSensor(uid);
+            sim.SetSensors(sensor);
+            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
+            sim.AnswerFileDialog(System.IO.Path.Combine(Simulator.Data, file));
+            Simulator.WaitFor(() => sensor.FileTypeOpened != FileTypes.No_File && sensor.Datasimtype == DataSimType.DataFromFile, 10, "the file was not taken");
+            return sensor;
+        }
+
+        private static string Samples(string line) => line.Substring(line.IndexOf("samples=") + 8);
+
+        /// <summary>
+        /// Job 11: a sensor fed from the miniSEED file streams the file's samples in order, one
+        /// second of each channel per packet.
+        /// </summary>
+        [Fact]
+        public void MiniSeedSamplesStreamInOrder()
+        {
+            FromFile("MSEED0000001", "test.mseed");
+            int mark = sim.Mark();
+            sim.StartStreaming();
+            sim.WaitForVoyager(mark, l => l == "ANNOUNCE MSEED0000001 compression=0 channels=3 sps=100,100,100");
+            string first = sim.WaitForVoyager(mark, l => l.StartsWith("DATA MSEED0000001 "));
+            Assert.Equal(1207, Field(first, "length"));
+            Assert.Equal("1000,1001,1002,1003|2000,2001,2002,2003|3000,3001,3002,3003", Samples(first));
+            string second = sim.WaitForVoyager(mark, l => l.StartsWith("DATA MSEED0000001 ") && l != first);
+            Assert.Equal("1100,1101,1102,1103|2100,2101,2102,2103|3100,3101,3102,3103", Samples(second));
+        }
+
+        /// <summary>
+        /// Job 11: a sensor fed from the ASCII file streams its scaled samples and starts again
+        /// after the last one (30 samples at 10 SPS: every 3 s).
+        /// </summary>
+        [Fact]
+        public void AsciiSamplesStreamAndLoop()
+        {
+            FromFile("ASCII0000001", "test.ascii");
+            int mark = sim.Mark();
+            sim.StartStreaming();
+            var packets = new List<string>();
+            Simulator.WaitFor(() => (packets = sim.VoyagerSince(mark).Where(l => l.StartsWith("DATA ASCII0000001 ")).ToList()).Count >= 4, 15, "fewer than 4 packets");
+            var ch1 = string.Join(",", Enumerable.Range(0, 4).Select(i => (int)((i - 16) * 134217727.0)));
+            var ch2 = string.Join(",", Enumerable.Range(0, 4).Select(i => (int)((i % 10 - 8) / 16.0 * 4294967264.0)));
+            Assert.True($"{ch1}|{ch2}" == Samples(packets[0]), string.Join("\n", sim.VoyagerSince(mark)));
+            Assert.NotEqual(Samples(packets[0]), Samples(packets[1]));
+            Assert.Equal(Samples(packets[0]), Samples(packets[3]));
+        }
     }
 }
