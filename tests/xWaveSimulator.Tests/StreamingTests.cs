@@ -50,27 +50,30 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
-        /// Job 11: a compressed brown-noise packet holds every sample of the second, differences
-        /// zigzag-coded as LEB128 varints, as the layout in xWaveCcode.c says.
+        /// Job 11: a compressed sine packet decodes back to the samples sent (differences
+        /// zigzag-coded as LEB128 varints, as the layout in xWaveCcode.c says), while a brown-noise
+        /// sensor beside it streams a random walk of small steps.
         /// </summary>
         [Fact]
-        public void CompressedBrownNoisePacketsDecode()
+        public void CompressedPacketsDecodeAndBrownNoiseWalks()
         {
-            sim.SetSensors(Simulator.NewSensor("NOISE00000001", StreamType.Compressed, DataSimType.BrownNoise));
-            using (var sub = new Subscriber("Cmd/FD/private/datastream/NOISE00000001"))
+            sim.SetSensors(Simulator.NewSensor("CSINE0000001", StreamType.Compressed), Simulator.NewSensor("NOISE0000001", StreamType.Uncompressed, DataSimType.BrownNoise));
+            using (var sub = new Subscriber("Cmd/FD/private/datastream/CSINE0000001"))
             {
                 int mark = sim.Mark();
                 sim.StartStreaming();
-                sim.WaitForVoyager(mark, l => l == "ANNOUNCE NOISE00000001 compression=3 channels=3 sps=200,200,200");
+                sim.WaitForVoyager(mark, l => l == "ANNOUNCE CSINE0000001 compression=3 channels=3 sps=200,200,200");
                 byte[] packet = sub.Next(20);
                 int length = BitConverter.ToInt32(packet, 6);
                 Assert.Equal(packet.Length - 12, length);
                 Assert.Equal((length - 7) & 0xFFFF, BitConverter.ToUInt16(packet, 13));
-                var samples = Decode(packet, 19);
-                Assert.Equal(600, samples.Count);
-                // The walk steps at most 1 from one sample to the next before truncation.
-                for (int i = 1; i < 200; i++)
-                    Assert.InRange(samples[i] - samples[i - 1], -2, 2);
+                Assert.True(packet.Length < 19 + 2400);
+                var sine = Enumerable.Range(1, 200).Select(n => (int)(300 * Math.Sin(2 * Math.PI * n * 1.67 / 200))).ToList();
+                Assert.Equal(sine.Concat(sine).Concat(sine), Decode(packet, 19));
+
+                var noise = Samples(sim.WaitForVoyager(mark, l => l.StartsWith("DATA NOISE0000001 "))).Split('|')
+                    .Select(ch => ch.Split(',').Select(int.Parse).ToArray());
+                Assert.All(noise, ch => Assert.All(ch.Skip(1).Select((v, i) => v - ch[i]), step => Assert.InRange(step, -2, 2)));
             }
         }
 
