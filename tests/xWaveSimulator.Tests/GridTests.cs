@@ -98,10 +98,9 @@ namespace xWaveSimulator.Tests
             Assert.Equal("Error reading Miniseed File.", sim.AnswerMessageBox());
             Simulator.WaitFor(() => sensor.Datasimtype == DataSimType.SineWave, 5, "the sine did not come back");
 
-            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
-            sim.AnswerFileDialog(Path.Combine(Simulator.Data, "test.mseed"));
-            Simulator.WaitFor(() => sim.Ui(() => sim.Form.obsProperties.Items.Any(i => i.Name == "S01_StreamFilePath" && (string)i.Value != "")), 10, "the file was not taken");
+            sensor = sim.SensorFromFile("FILE00000001", "test.mseed");
             Assert.Equal(FileTypes.Miniseed, sensor.FileTypeOpened);
+            Assert.EndsWith("test.mseed", (string)sim.Row("S01_StreamFilePath").Value);
             Assert.Equal(new ushort[] { 100, 100, 100 }, sensor.Channels.Select(c => c.SPS));
             Assert.Equal(new[] { 0.001, 0.002, 0.004 }, sensor.Channels.Select(c => c.Scale));
             Assert.Equal(new[] { 0.5f, 1f, -1f }, sensor.Channels.Select(c => c.Offset));
@@ -114,11 +113,8 @@ namespace xWaveSimulator.Tests
         [Fact]
         public void DataFromAsciiFile()
         {
-            var sensor = Simulator.NewSensor("FILE00000002");
-            sim.SetSensors(sensor);
-            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
-            sim.AnswerFileDialog(Path.Combine(Simulator.Data, "test.ascii"));
-            Simulator.WaitFor(() => sensor.FileTypeOpened == FileTypes.Ascii && sensor.Channels.Count == 2, 10, "the file was not taken");
+            var sensor = sim.SensorFromFile("FILE00000002", "test.ascii");
+            Assert.Equal(FileTypes.Ascii, sensor.FileTypeOpened);
             Assert.Equal(new ushort[] { 10, 10 }, sensor.Channels.Select(c => c.SPS));
             Assert.Equal(new[] { 30, 30 }, sensor.Simulation.AsciiLength);
             Assert.Equal(3, sensor.Siminfo.SimLoopInSeconds);

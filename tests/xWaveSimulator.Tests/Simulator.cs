@@ -289,6 +289,19 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
+        /// The only sensor, switched to Data From File in the grid and fed from a test file.
+        /// </summary>
+        public Sensor SensorFromFile(string uid, string file)
+        {
+            var sensor = NewSensor(uid);
+            SetSensors(sensor);
+            Edit(Row("S01_Datasimtype"), DataSimType.DataFromFile);
+            AnswerFileDialog(Path.Combine(Data, file));
+            WaitFor(() => sensor.FileTypeOpened != FileTypes.No_File && sensor.Datasimtype == DataSimType.DataFromFile, 10, "the file was not taken");
+            return sensor;
+        }
+
+        /// <summary>
         /// Lines the server stand-in printed since the mark, as taken by Mark.
         /// </summary>
         public int Mark() => VoyagerLines.Count;

@@ -131,16 +131,6 @@ namespace xWaveSimulator.Tests
             sim.WaitForVoyager(paused, l => l == "MISSING CMDS00000001 1234");
         }
 
-        private Sensor FromFile(string uid, string file)
-        {
-            var sensor = Simulator.NewSensor(uid);
-            sim.SetSensors(sensor);
-            sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
-            sim.AnswerFileDialog(System.IO.Path.Combine(Simulator.Data, file));
-            Simulator.WaitFor(() => sensor.FileTypeOpened != FileTypes.No_File && sensor.Datasimtype == DataSimType.DataFromFile, 10, "the file was not taken");
-            return sensor;
-        }
-
         private static string Samples(string line) => line.Substring(line.IndexOf("samples=") + 8);
 
         /// <summary>
@@ -150,7 +140,7 @@ namespace xWaveSimulator.Tests
         [Fact]
         public void MiniSeedSamplesStreamInOrder()
         {
-            FromFile("MSEED0000001", "test.mseed");
+            sim.SensorFromFile("MSEED0000001", "test.mseed");
             int mark = sim.Mark();
             sim.StartStreaming();
             sim.WaitForVoyager(mark, l => l == "ANNOUNCE MSEED0000001 compression=0 channels=3 sps=100,100,100");
@@ -168,7 +158,7 @@ namespace xWaveSimulator.Tests
         [Fact]
         public void AsciiSamplesStreamAndLoop()
         {
-            FromFile("ASCII0000001", "test.ascii");
+            sim.SensorFromFile("ASCII0000001", "test.ascii");
             int mark = sim.Mark();
             sim.StartStreaming();
             var packets = new List<string>();
