@@ -31,7 +31,7 @@ namespace Telerik.WinControls.UI
         protected override void OnHandleDestroyed(EventArgs e)
         {
             base.OnHandleDestroyed(e);
-            if (RecreatingHandle)
+            if (!Disposing && !IsDisposed)
                 Application.Idle += Recreate;
         }
 

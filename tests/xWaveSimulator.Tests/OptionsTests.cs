@@ -74,7 +74,7 @@ namespace xWaveSimulator.Tests
             Assert.Equal("Dark_Dorberen2024", Simulator.Setting("UIInterface"));
             Assert.Equal("Office2019Dark", ThemeResolutionService.ApplicationThemeName);
             sim.Begin(() => sim.Get<ToolStripMenuItem>("mnuTrayShow").PerformClick());
-            Simulator.WaitFor(() => sim.Ui(() => sim.Form.Visible), 10, "the window did not show");
+            Simulator.WaitFor(() => sim.Form.Visible && sim.Form.IsHandleCreated, 10, "the window did not show");
             Assert.True(sim.Ui(() => sim.Form.BackColor.GetBrightness()) < 0.3);
 
             sim.Click("mnuInterfaceLight");
@@ -82,6 +82,7 @@ namespace xWaveSimulator.Tests
             Assert.False(IsChecked("mnuInterfaceDark"));
             Assert.Equal("Light_Dorberen2024", Simulator.Setting("UIInterface"));
             sim.Begin(() => sim.Form.Close());
+            Simulator.WaitFor(() => !sim.Form.Visible && sim.Form.IsHandleCreated, 10, "the window did not hide");
         }
     }
 }

@@ -40,14 +40,15 @@ namespace xWaveSimulator.Tests
         public void TrayShowAndCloseHides()
         {
             sim.Begin(() => sim.Get<ToolStripMenuItem>("mnuTrayShow").PerformClick());
-            Simulator.WaitFor(() => sim.Ui(() => sim.Form.Visible), 10, "the window did not show");
+            Simulator.WaitFor(() => sim.Form.Visible && sim.Form.IsHandleCreated, 10, "the window did not show");
             var area = sim.Ui(() => Screen.FromPoint(Cursor.Position).WorkingArea);
             Assert.Equal(area.Right, sim.Ui(() => sim.Form.Right));
             Assert.Equal(area.Bottom, sim.Ui(() => sim.Form.Bottom));
 
+            // Read without Invoke: hiding to the tray makes the window's handle anew under Mono.
             sim.Begin(() => sim.Form.Close());
-            Simulator.WaitFor(() => !sim.Ui(() => sim.Form.Visible), 10, "the window did not hide");
-            Assert.False(sim.Ui(() => sim.Form.IsDisposed));
+            Simulator.WaitFor(() => !sim.Form.Visible, 10, "the window did not hide");
+            Assert.False(sim.Form.IsDisposed);
             // From the tray it still takes the broker's events on its UI thread.
             Simulator.WaitFor(() => sim.Form.IsHandleCreated, 5, "the hidden window has no handle");
         }

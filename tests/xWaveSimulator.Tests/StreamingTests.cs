@@ -163,10 +163,14 @@ namespace xWaveSimulator.Tests
             sim.StartStreaming();
             var packets = new List<string>();
             Simulator.WaitFor(() => (packets = sim.VoyagerSince(mark).Where(l => l.StartsWith("DATA ASCII0000001 ")).ToList()).Count >= 4, 15, "fewer than 4 packets");
-            var ch1 = string.Join(",", Enumerable.Range(0, 4).Select(i => (int)((i - 16) * 134217727.0)));
-            var ch2 = string.Join(",", Enumerable.Range(0, 4).Select(i => (int)((i % 10 - 8) / 16.0 * 4294967264.0)));
-            Assert.True($"{ch1}|{ch2}" == Samples(packets[0]), string.Join("\n", sim.VoyagerSince(mark)));
-            Assert.NotEqual(Samples(packets[0]), Samples(packets[1]));
+            // One second of each channel: rows 0..9, 10..19 and 20..29, then row 0 again.
+            var seconds = Enumerable.Range(0, 3).Select(k =>
+                string.Join(",", Enumerable.Range(k * 10, 4).Select(i => (int)((i - 16) * 134217727.0))) + "|" +
+                string.Join(",", Enumerable.Range(k * 10, 4).Select(i => (int)((i % 10 - 8) / 16.0 * 4294967264.0)))).ToList();
+            int first = seconds.IndexOf(Samples(packets[0]));
+            Assert.True(first >= 0, string.Join("\n", packets));
+            Assert.Equal(seconds[(first + 1) % 3], Samples(packets[1]));
+            Assert.Equal(seconds[(first + 2) % 3], Samples(packets[2]));
             Assert.Equal(Samples(packets[0]), Samples(packets[3]));
         }
     }
