@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -185,6 +186,46 @@ namespace xWaveSimulator.Tests
             });
             Simulator.WaitFor(() => sim.Ui(() => !dialog.Visible), 5, "the dialog did not close");
             Assert.Equal("03", sensor.Alarming);
+        }
+
+        private static IEnumerable<Control> Descendants(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        /// <summary>
+        /// Jobs 3 and 8: a right-click over a sensor's row opens the sensor menu for that sensor,
+        /// and its Device Settings entry opens the dialog for it.
+        /// </summary>
+        [Fact]
+        public void RightClickOnARowOpensTheSensorMenu()
+        {
+            sim.SetSensors(Simulator.NewSensor("RCLICK000001"), Simulator.NewSensor("RCLICK000002"));
+            sim.SelectSensor(2);
+            sim.Begin(() => sim.Get<ToolStripMenuItem>("mnuTrayShow").PerformClick());
+            Simulator.WaitFor(() => sim.Form.Visible && sim.Form.IsHandleCreated, 10, "the window did not show");
+            System.Threading.Thread.Sleep(500);
+            var strip = sim.Ui(() => (ContextMenuStrip)typeof(Telerik.WinControls.UI.RadContextMenu).GetField("_strip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim.Get<object>("sensorsMenu")));
+            sim.Ui(() =>
+            {
+                var grid = sim.Form.obsProperties;
+                var point = Enumerable.Range(0, grid.Height / 2).Select(y => new System.Drawing.Point(30, y * 2))
+                    .First(p => grid.ElementTree.GetElementAtPoint(p) is Telerik.WinControls.UI.PropertyGridItemElement row && row.Data.Parent.Label.StartsWith("Sensor 01"));
+                Control view = Descendants(grid).First(c => c.GetType().Name == "PropertyGridView");
+                var at = view.PointToClient(grid.PointToScreen(point));
+                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0) });
+            });
+            Simulator.WaitFor(() => sim.Ui(() => strip.Visible), 5, "the sensor menu did not open");
+            Assert.Equal(0, Form1.gSelectedSensorIndex);
+            sim.Click("rcmSettings");
+            var dialog = sim.WaitForDialog<Form2>();
+            Assert.Equal("Sensor: RCLICK000001", sim.Ui(() => dialog.Text));
+            sim.Ui(() =>
+            {
+                dialog.CancelButton.PerformClick();
+                strip.Close();
+            });
+            sim.Begin(() => sim.Form.Close());
+            Simulator.WaitFor(() => !sim.Form.Visible && sim.Form.IsHandleCreated, 10, "the window did not hide");
         }
     }
 }
