@@ -134,13 +134,7 @@ namespace xWaveSimulator.Tests
             Simulator.WaitFor(() => !sim.Ui(() => ChannelRow().Expanded), 5, "not collapsed");
         }
 
-        private System.Windows.Forms.GridItem ChannelRow()
-        {
-            var grid = sim.Form.obsProperties.Controls.OfType<System.Windows.Forms.PropertyGrid>().Single();
-            var root = grid.SelectedGridItem;
-            while (root.Parent != null)
-                root = root.Parent;
-            return root.GridItems[0].GridItems.Cast<System.Windows.Forms.GridItem>().First(g => g.Label == "Channel 1");
-        }
+        private System.Windows.Forms.GridItem ChannelRow() =>
+            sim.GridRoot().GridItems[0].GridItems.Cast<System.Windows.Forms.GridItem>().First(g => g.Label == "Channel 1");
     }
 }

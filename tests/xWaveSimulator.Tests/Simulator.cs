@@ -251,13 +251,18 @@ namespace xWaveSimulator.Tests
         /// Selects a sensor's category row in the grid, as a click on it does.
         /// </summary>
         public void SelectSensor(int number) => Ui(() =>
+            Form.obsProperties.Controls.OfType<PropertyGrid>().Single().SelectedGridItem = GridRoot().GridItems.Cast<GridItem>().First(g => g.Label.StartsWith($"Sensor {number:D2}:")));
+
+        /// <summary>
+        /// The top of the WinForms grid's rows, on the UI thread.
+        /// </summary>
+        public GridItem GridRoot()
         {
-            var grid = Form.obsProperties.Controls.OfType<PropertyGrid>().Single();
-            GridItem root = grid.SelectedGridItem;
+            GridItem root = Form.obsProperties.Controls.OfType<PropertyGrid>().Single().SelectedGridItem;
             while (root.Parent != null)
                 root = root.Parent;
-            grid.SelectedGridItem = root.GridItems.Cast<GridItem>().First(g => g.Label.StartsWith($"Sensor {number:D2}:"));
-        });
+            return root;
+        }
 
         /// <summary>
         /// A row of the grid by its path of names, e.g. "S01_Ch1", "SineGen", "Frequency".
