@@ -48,9 +48,13 @@ namespace Telerik.WinControls.UI
     /// </summary>
     public class RadMenu : MenuStrip, ISupportInitialize
     {
+        /// <summary>
+        /// Items wrap onto a second row rather than drop out of a narrow window.
+        /// </summary>
         public RadMenu()
         {
             Items = new RadItemCollection(base.Items);
+            LayoutStyle = ToolStripLayoutStyle.Flow;
         }
 
         public new RadItemCollection Items { get; }

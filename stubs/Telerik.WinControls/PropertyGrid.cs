@@ -20,7 +20,8 @@ namespace Telerik.WinControls.UI
     public class RadPropertyGrid : Control, ISupportInitialize
     {
         private readonly PropertyGrid _grid = new InnerGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
-        private readonly ToolStrip _toolStrip = new Toolbar { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+        // The tool bar wraps its items in a narrow window rather than hide them.
+        private readonly ToolStrip _toolStrip = new Toolbar { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, LayoutStyle = ToolStripLayoutStyle.Flow };
         private readonly Dictionary<string, PropertyGridGroupItem> _groups = new Dictionary<string, PropertyGridGroupItem>();
         private readonly ContextMenu _defaultMenu;
         private readonly HashSet<Control> _hooked = new HashSet<Control>();
