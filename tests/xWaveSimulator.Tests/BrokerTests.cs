@@ -16,8 +16,6 @@ namespace xWaveSimulator.Tests
             sim.StopStreaming();
         }
 
-        private T Prop<T>(string item, string property) => sim.Ui(() => (T)sim.Get<object>(item).GetType().GetProperty(property).GetValue(sim.Get<object>(item)));
-
         private void Disconnect()
         {
             if (sim.Text("btnConnect") == "Disconnect")
@@ -50,7 +48,7 @@ namespace xWaveSimulator.Tests
             Simulator.WaitFor(() => sim.Log.Substring(at).Contains("Simulator → MANUAL DISCONNECT."), 10, "not disconnected");
             Assert.Equal("Connect", sim.Text("btnConnect"));
             Assert.Equal("Connect to Broker", sim.Text("mnuTrayConnect"));
-            Assert.Equal(Color.White, Prop<Color>("cbBroker", "BackColor"));
+            Assert.Equal(Color.White, sim.Prop<Color>("cbBroker", "BackColor"));
         }
 
         /// <summary>
@@ -66,7 +64,7 @@ namespace xWaveSimulator.Tests
 
             int at = sim.Log.Length;
             Process.Start("pkill", "-x mosquitto").WaitForExit();
-            Simulator.WaitFor(() => Prop<Color>("cbBroker", "BackColor") == Color.Red && sim.Text("btnStart") == "Start", 10, "the drop was not shown");
+            Simulator.WaitFor(() => sim.Prop<Color>("cbBroker", "BackColor") == Color.Red && sim.Text("btnStart") == "Start", 10, "the drop was not shown");
             Simulator.WaitFor(() => sim.Log.Substring(at).Contains("Simulator → CONNECT FAILED"), 10, "no reconnect was tried");
             Assert.Equal("Connect", sim.Text("btnConnect"));
 
@@ -74,7 +72,7 @@ namespace xWaveSimulator.Tests
             sim.StartBroker();
             sim.WaitForVoyager(mark, l => l.StartsWith("DATA DROP00000001 "), 30);
             Assert.Equal("Stop", sim.Text("btnStart"));
-            Assert.Equal(Color.White, Prop<Color>("cbBroker", "BackColor"));
+            Assert.Equal(Color.White, sim.Prop<Color>("cbBroker", "BackColor"));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace xWaveSimulator.Tests
             sim.StopStreaming();
         }
 
-        private bool IsChecked(string item) => sim.Ui(() => (bool)sim.Get<object>(item).GetType().GetProperty("IsChecked").GetValue(sim.Get<object>(item)));
+        private bool IsChecked(string item) => sim.Prop<bool>(item, "IsChecked");
 
         /// <summary>
         /// Job 13: Auto Start Simulation is ticked and saved, and ticked off again.

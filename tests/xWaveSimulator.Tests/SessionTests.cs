@@ -84,7 +84,7 @@ namespace xWaveSimulator.Tests
             sim.Begin(() => typeof(Form1).GetMethod("saveSimulationAsToolStripMenuItem_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(sim.Form, new object[] { null, null }));
             Assert.Equal("Please Stop the simulation first!!!", sim.AnswerMessageBox());
             Assert.Single(sim.Form.sensorList);
-            Assert.False(sim.Ui(() => (bool)sim.Get<object>("openSimulationSetupToolStripMenuItem").GetType().GetProperty("Enabled").GetValue(sim.Get<object>("openSimulationSetupToolStripMenuItem"))));
+            Assert.False(sim.Prop<bool>("openSimulationSetupToolStripMenuItem", "Enabled"));
         }
     }
 }

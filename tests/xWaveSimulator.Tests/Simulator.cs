@@ -206,7 +206,12 @@ namespace xWaveSimulator.Tests
             target.GetType().GetMethod("PerformClick", Type.EmptyTypes).Invoke(target, null);
         });
 
-        public string Text(string item) => Ui(() => (string)Field(item).GetType().GetProperty("Text").GetValue(Field(item)));
+        /// <summary>
+        /// A property of a Form1 field by their names, read on the UI thread.
+        /// </summary>
+        public T Prop<T>(string item, string property) => Ui(() => (T)Field(item).GetType().GetProperty(property).GetValue(Field(item)));
+
+        public string Text(string item) => Prop<string>(item, "Text");
 
         public void SetText(string item, string value) => Ui(() => Field(item).GetType().GetProperty("Text").SetValue(Field(item), value));
 

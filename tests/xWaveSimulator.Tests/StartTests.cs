@@ -30,7 +30,7 @@ namespace xWaveSimulator.Tests
             Assert.Contains("Simulation loaded from:", sim.StartLog);
             Assert.False(sim.Ui(() => sim.Form.Visible));
             Assert.True(sim.Get<NotifyIcon>("notifyIcon1").Visible);
-            Assert.Contains("localhost", sim.Ui(() => sim.Get<object>("cbBroker").GetType().GetProperty("Items").GetValue(sim.Get<object>("cbBroker")) as System.Collections.IEnumerable).Cast<object>().Select(o => o.ToString()));
+            Assert.Contains("localhost", sim.Prop<System.Collections.IEnumerable>("cbBroker", "Items").Cast<object>().Select(o => o.ToString()));
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace xWaveSimulator.Tests
             Assert.Equal((Field(first, "counter") + 1) % 256, Field(second, "counter"));
             Assert.Equal(Field(first, "time") + 1, Field(second, "time"));
             Assert.EndsWith("\"00000000\"]}", sim.WaitForVoyager(mark, l => l.StartsWith("HB SINE000000001 "), 8).Replace(" ", ""));
-            Assert.Equal("Streaming", sim.Get<object>("statusLabel").GetType().GetProperty("Text").GetValue(sim.Get<object>("statusLabel")));
+            Assert.Equal("Streaming", sim.Text("statusLabel"));
 
             sim.StopStreaming();
             Assert.Contains("Simulator → All sensors ended simulation.", sim.Log);
