@@ -1649,6 +1649,7 @@ namespace xWaveSimulator
         }
         private async void Disconnect_From_Broker()
         {
+            ManualDisconnect = true;
             Stop_Simulation();
             await client.StopAsync();
             Console.WriteLine("### Manually disconnected ###");
@@ -1779,6 +1780,7 @@ namespace xWaveSimulator
                 xWaveSimulator.Properties.Settings.Default.Broker = this.cbBroker.Text;
                 xWaveSimulator.Properties.Settings.Default.SimSession = saveFileDialog1.FileName;
                 xWaveSimulator.Properties.Settings.Default.Save();
+                SessionOpened = true;
                 toolStripStatusLabel1.Text = saveFileDialog1.FileName;
                 Console.WriteLine("Simulation session: " + saveFileDialog1.FileName + " saved.\n");
             }
@@ -1882,7 +1884,6 @@ namespace xWaveSimulator
                     return;
                 }
                 this.SaveASsimulation();
-                SessionOpened = true;
                 return;
             }
             string openFilePath = xWaveSimulator.Properties.Settings.Default.SimSession;
@@ -2743,6 +2744,7 @@ namespace xWaveSimulator
                                         BrownNoiseType(sensor);
                                     else
                                         SineWaveType(sensor);
+                                    SetDataToComponents(propGrid, dxHelper);
                                 }
                                 break;
                             case DataSimType.BrownNoise:

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using Xunit;
@@ -58,12 +57,14 @@ namespace xWaveSimulator.Tests
         [Fact]
         public void StreamingResumesAfterTheBrokerComesBack()
         {
+            Assert.True(sim.Broker != null, "this test drops the broker it started itself: it needs port 1883 free");
             sim.SetSensors(Simulator.NewSensor("DROP00000001"));
             sim.StartStreaming();
             sim.WaitForVoyager(sim.Mark(), l => l.StartsWith("DATA DROP00000001 "));
 
             int at = sim.Log.Length;
-            Process.Start("pkill", "-x mosquitto").WaitForExit();
+            sim.Broker.Kill();
+            sim.Broker.WaitForExit();
             Simulator.WaitFor(() => sim.Prop<Color>("cbBroker", "BackColor") == Color.Red && sim.Text("btnStart") == "Start", 10, "the drop was not shown");
             Simulator.WaitFor(() => sim.Log.Substring(at).Contains("Simulator → CONNECT FAILED"), 10, "no reconnect was tried");
             Assert.Equal("Connect", sim.Text("btnConnect"));

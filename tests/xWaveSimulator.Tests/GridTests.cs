@@ -86,7 +86,7 @@ namespace xWaveSimulator.Tests
 
         /// <summary>
         /// Job 7: Data From File with a miniSEED file takes its channels, SPS and the .dxm
-        /// calibration; a file that is not miniSEED is refused.
+        /// calibration; a file that is not miniSEED is refused and the grid shows the sine again.
         /// </summary>
         [Fact]
         public void DataFromMiniSeedFile()
@@ -96,7 +96,7 @@ namespace xWaveSimulator.Tests
             sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
             sim.AnswerFileDialog(Path.Combine(Simulator.Data, "bad.mseed"));
             Assert.Equal("Error reading Miniseed File.", sim.AnswerMessageBox());
-            Simulator.WaitFor(() => sensor.Datasimtype == DataSimType.SineWave, 5, "the sine did not come back");
+            Simulator.WaitFor(() => sensor.Datasimtype == DataSimType.SineWave && DataSimType.SineWave.Equals(sim.Row("S01_Datasimtype").Value), 5, "the grid did not show the sine again");
 
             sensor = sim.SensorFromFile("FILE00000001", "test.mseed");
             Assert.Equal(FileTypes.Miniseed, sensor.FileTypeOpened);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -18,18 +19,26 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
-        /// Job 9: Save As writes the session, New empties it, Open brings the same sensors and
-        /// broker back, and Save writes to the opened file.
+        /// Job 9: New disconnects as the user's Disconnect does; Save with no session file asks
+        /// for a path, again after a cancel; Open brings the same sensors and broker back; Save
+        /// writes to the opened file, and after Save As to that file.
         /// </summary>
         [Fact]
-        public void SaveAsNewOpenAndSave()
+        public void SaveNewOpenAndSaveAs()
         {
             string path = Path.Combine(sim.WorkDir, "saved.sim");
+            sim.Connect();
+            sim.Click("closeSimulationToolStripMenuItem");
+            Simulator.WaitFor(() => sim.Text("btnConnect") == "Connect" && (string)Simulator.Setting("SimSession") == "", 10, "the session was not closed");
+            Assert.Equal(Color.White, sim.Prop<Color>("cbBroker", "BackColor"));
+
             var sensor = Simulator.NewSensor("SESS00000001", StreamType.Compressed);
             sensor.Channels[2].SineGen.Amplitude = 123;
             sim.SetSensors(sensor, Simulator.NewSensor("SESS00000002"));
             sim.SetText("cbBroker", "localhost");
-            sim.Click("saveSimulationAsToolStripMenuItem");
+            sim.Click("saveSimulationToolStripMenuItem");
+            sim.AnswerFileDialog(null);
+            sim.Click("saveSimulationToolStripMenuItem");
             sim.AnswerFileDialog(path);
             Simulator.WaitFor(() => File.Exists(path) && (string)Simulator.Setting("SimSession") == path, 10, "the session was not saved");
 
@@ -48,6 +57,13 @@ namespace xWaveSimulator.Tests
             sim.Click("saveSimulationToolStripMenuItem");
             Assert.Equal("Session saved in " + path, sim.AnswerMessageBox());
             Assert.Contains("SESS00000003", File.ReadAllText(path));
+
+            string copy = Path.Combine(sim.WorkDir, "copy.sim");
+            sim.Click("closeSimulationToolStripMenuItem");
+            sim.Click("saveSimulationAsToolStripMenuItem");
+            sim.AnswerFileDialog(copy);
+            sim.Click("saveSimulationToolStripMenuItem");
+            Assert.Equal("Session saved in " + copy, sim.AnswerMessageBox());
         }
 
         /// <summary>

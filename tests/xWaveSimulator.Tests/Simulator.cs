@@ -286,16 +286,22 @@ namespace xWaveSimulator.Tests
         public void Edit(Telerik.WinControls.UI.PropertyGridItem row, object value) => Begin(() => row.Value = value);
 
         /// <summary>
-        /// Answers the open file dialog with a path.
+        /// Answers the open file dialog with a path, or cancels it when the path is null.
         /// </summary>
         public void AnswerFileDialog(string path)
         {
             var dialog = WaitForWindow(f => f.GetType().Name == "DialogForm");
             Ui(() =>
             {
+                if (path == null)
+                {
+                    dialog.Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick();
+                    return;
+                }
                 dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 dialog.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
             });
+            WaitFor(() => !Ui(() => dialog.Visible), 10, "the file dialog did not close");
         }
 
         /// <summary>

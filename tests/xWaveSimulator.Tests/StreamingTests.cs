@@ -50,15 +50,18 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
-        /// Job 11: a compressed sine packet decodes back to the samples sent (differences
-        /// zigzag-coded as LEB128 varints, as the layout in xWaveCcode.c says), while a brown-noise
-        /// sensor beside it streams a random walk of small steps.
+        /// Job 11: compressed packets of a sine and of the ASCII file decode back to the samples
+        /// sent (blocks of zigzag second differences, as the layout in xWaveCcode.c says), while
+        /// a brown-noise sensor beside them streams a random walk of small steps.
         /// </summary>
         [Fact]
         public void CompressedPacketsDecodeAndBrownNoiseWalks()
         {
-            sim.SetSensors(Simulator.NewSensor("CSINE0000001", StreamType.Compressed), Simulator.NewSensor("NOISE0000001", StreamType.Uncompressed, DataSimType.BrownNoise));
+            var ascii = sim.SensorFromFile("CASCII000001", "test.ascii");
+            ascii.Streamtype = StreamType.Compressed;
+            sim.SetSensors(Simulator.NewSensor("CSINE0000001", StreamType.Compressed), Simulator.NewSensor("NOISE0000001", StreamType.Uncompressed, DataSimType.BrownNoise), ascii);
             using (var sub = new Subscriber("Cmd/FD/private/datastream/CSINE0000001"))
+            using (var asciiSub = new Subscriber("Cmd/FD/private/datastream/CASCII000001"))
             {
                 int mark = sim.Mark();
                 sim.StartStreaming();
@@ -69,7 +72,12 @@ namespace xWaveSimulator.Tests
                 Assert.Equal((length - 7) & 0xFFFF, BitConverter.ToUInt16(packet, 13));
                 Assert.True(packet.Length < 19 + 2400);
                 var sine = Enumerable.Range(1, 200).Select(n => (int)(300 * Math.Sin(2 * Math.PI * n * 1.67 / 200))).ToList();
-                Assert.Equal(sine.Concat(sine).Concat(sine), Decode(packet, 19));
+                Assert.Equal(sine.Concat(sine).Concat(sine), Decode(packet, 19, 600));
+
+                packet = asciiSub.Next(20);
+                Assert.InRange(packet.Length, 20, 19 + 79);
+                var samples = Decode(packet, 19, 20);
+                Assert.Contains(Enumerable.Range(0, 3), k => AsciiSecond(k, 10).SelectMany(ch => ch).SequenceEqual(samples));
 
                 var noise = Samples(sim.WaitForVoyager(mark, l => l.StartsWith("DATA NOISE0000001 "))).Split('|')
                     .Select(ch => ch.Split(',').Select(int.Parse).ToArray());
@@ -77,25 +85,32 @@ namespace xWaveSimulator.Tests
             }
         }
 
-        public static List<int> Decode(byte[] data, int offset)
+        /// <summary>
+        /// Reads count samples in blocks of 16: a bit width w, then each zigzag second difference
+        /// in w bits, least significant bit first, the block ending on a whole byte.
+        /// </summary>
+        public static List<int> Decode(byte[] data, int offset, int count)
         {
             var samples = new List<int>();
-            long previous = 0;
+            long previous = 0, difference = 0;
             int i = offset;
-            while (i < data.Length)
+            while (samples.Count < count)
             {
-                ulong zigzag = 0;
-                int shift = 0;
-                byte b;
-                do
+                int width = data[i++], bits = 0;
+                ulong buffer = 0;
+                for (int k = Math.Min(16, count - samples.Count); k > 0; k--)
                 {
-                    b = data[i++];
-                    zigzag |= (ulong)(b & 0x7F) << shift;
-                    shift += 7;
-                } while ((b & 0x80) != 0);
-                previous += (long)(zigzag >> 1) ^ -(long)(zigzag & 1);
-                samples.Add((int)previous);
+                    for (; bits < width; bits += 8)
+                        buffer |= (ulong)data[i++] << bits;
+                    ulong zigzag = buffer & ((1UL << width) - 1);
+                    buffer >>= width;
+                    bits -= width;
+                    difference += (long)(zigzag >> 1) ^ -(long)(zigzag & 1);
+                    previous = (int)(previous + difference);
+                    samples.Add((int)previous);
+                }
             }
+            Assert.Equal(data.Length, i);
             return samples;
         }
 
@@ -134,6 +149,16 @@ namespace xWaveSimulator.Tests
         private static string Samples(string line) => line.Substring(line.IndexOf("samples=") + 8);
 
         /// <summary>
+        /// The first n samples of each channel in second k of test.ascii, scaled to full scale as
+        /// the import does.
+        /// </summary>
+        private static IEnumerable<int>[] AsciiSecond(int k, int n) => new[]
+        {
+            Enumerable.Range(k * 10, n).Select(i => (int)((i - 16) * 134217727.0)),
+            Enumerable.Range(k * 10, n).Select(i => (int)((i % 10 - 8) / 16.0 * 4294967264.0)),
+        };
+
+        /// <summary>
         /// Job 11: a sensor fed from the miniSEED file streams the file's samples in order, one
         /// second of each channel per packet.
         /// </summary>
@@ -164,9 +189,7 @@ namespace xWaveSimulator.Tests
             var packets = new List<string>();
             Simulator.WaitFor(() => (packets = sim.VoyagerSince(mark).Where(l => l.StartsWith("DATA ASCII0000001 ")).ToList()).Count >= 4, 15, "fewer than 4 packets");
             // One second of each channel: rows 0..9, 10..19 and 20..29, then row 0 again.
-            var seconds = Enumerable.Range(0, 3).Select(k =>
-                string.Join(",", Enumerable.Range(k * 10, 4).Select(i => (int)((i - 16) * 134217727.0))) + "|" +
-                string.Join(",", Enumerable.Range(k * 10, 4).Select(i => (int)((i % 10 - 8) / 16.0 * 4294967264.0)))).ToList();
+            var seconds = Enumerable.Range(0, 3).Select(k => string.Join("|", AsciiSecond(k, 4).Select(ch => string.Join(",", ch)))).ToList();
             int first = seconds.IndexOf(Samples(packets[0]));
             Assert.True(first >= 0, string.Join("\n", packets));
             Assert.Equal(seconds[(first + 1) % 3], Samples(packets[1]));
