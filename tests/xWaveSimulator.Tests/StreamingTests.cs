@@ -106,7 +106,7 @@ namespace xWaveSimulator.Tests
                     buffer >>= width;
                     bits -= width;
                     difference += (long)(zigzag >> 1) ^ -(long)(zigzag & 1);
-                    previous = (int)(previous + difference);
+                    previous += difference;
                     samples.Add((int)previous);
                 }
             }
