@@ -233,7 +233,7 @@ public class DxPropertyGridHelper
         if (item.Name == "Frequency")
         {
             // Validate the new value
-            var (isValid, errorMessage) = DxPropertyGridHelper.IsValidDoubleInRange(item.Name, e.NewValue.ToString(), -499.99, 499.99);
+            var (isValid, errorMessage) = DxPropertyGridHelper.IsValidDoubleInRange(item.Name, Convert.ToString(e.NewValue, CultureInfo.InvariantCulture), -499.99, 499.99);
             if (!isValid)
             {
                 item.ErrorMessage = errorMessage;

@@ -49,6 +49,10 @@ public class Root
 /// </summary>
 public static class SerializerHelpers
 {
+    // Kept for reuse: a serializer made with an XmlRootAttribute is not cached by the framework,
+    // and each new one would load another generated assembly.
+    private static XmlSerializer arrayOfSensorSerializer;
+
     /// <summary>
     /// Generic serializer
     /// </summary>
@@ -113,8 +117,8 @@ public static class SerializerHelpers
         {
             if (rootElement == "ArrayOfSensor")
             {
-                // Create a serializer using the root name "ArrayOfSensor"
-                var serializer = new XmlSerializer(
+                // Create a serializer using the root name "ArrayOfSensor", once
+                var serializer = arrayOfSensorSerializer ??= new XmlSerializer(
                                      typeof(List<xWaveSimulator.Sensor>),
                                      new XmlRootAttribute("ArrayOfSensor"));
 

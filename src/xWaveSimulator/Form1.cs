@@ -564,7 +564,11 @@ namespace xWaveSimulator
                 }
 
                 _sensorCts?.Cancel();
+                // The close waits until the client has stopped, then the exit is called again.
+                e.Cancel = true;
                 await client.StopAsync();
+                System.Windows.Forms.Application.Exit();
+                return;
             }
 
             notifyIcon1.Visible = false;
@@ -804,7 +808,7 @@ namespace xWaveSimulator
         }
         private void AddJsonDbl(ref string json, double value)
         {
-            json += $"{value},\n";
+            json += $"{value.ToString(System.Globalization.CultureInfo.InvariantCulture)},\n";
         }
         private void AddJsonStr_last(ref string json, string value)
         {
@@ -890,7 +894,7 @@ namespace xWaveSimulator
                     if (sentping == 4)
                     {
                         var timeSent = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                        PingSeentAt = timeSent;
+                        sensorList[sensorIndex].Simulation.PingSeentAt = timeSent;
                     }
                     ping[0] = sentping;
                     if (_debugPrint) Console.WriteLine($"Play_PingPong → sending PING index {sentping} on topic {pingTopic}");
@@ -1539,12 +1543,12 @@ namespace xWaveSimulator
                 {
                     byte pong = payload.Length > 0 ? payload[0] : (byte)0;
                     sensor.Simulation.Received_PONG_Value = pong;
-                    // Only the PONG for ping index 4 is timed, because Play_PingPong stamps
-                    // PingSeentAt just before sending that ping.
+                    // Only the PONG for ping index 4 is timed, because Play_PingPong stamps the
+                    // sensor's PingSeentAt just before sending that ping.
                     if (pong == 4)
                     {
                         var timeRecv = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                        var timeSent = (ulong)PingSeentAt;
+                        var timeSent = sensor.Simulation.PingSeentAt;
                         // Half the round trip is taken as the one-way delay, and the int cast
                         // happens before the division. Example: a ping sent at 1000 ms and
                         // answered at 1040 ms gives rtt 20. A server time of 5000 then becomes
@@ -1556,9 +1560,8 @@ namespace xWaveSimulator
                         var serverTime = BitConverter.ToUInt64(payload, 10);
                         serverTime += (ulong)rtt;
 
-                        // deltaTime and PingSeentAt are single fields shared by every sensor task,
-                        // so the sensor that finishes a sync last sets the clock offset used by
-                        // all of them.
+                        // deltaTime is a single field shared by every sensor task, so the sensor
+                        // that finishes a sync last sets the clock offset used by all of them.
                         deltaTime = (int)(serverTime - timeRecv);
 
                         var clientLocal = DateTimeOffset.FromUnixTimeMilliseconds((long)timeRecv).UtcDateTime;
@@ -1834,7 +1837,17 @@ namespace xWaveSimulator
             if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 CloseSession();
-                OpenSession(openFileDialog1.FileName);
+                try
+                {
+                    if (!OpenSession(openFileDialog1.FileName)) return;
+                }
+                catch (InvalidOperationException)
+                {
+                    // DeserializeSmart throws for a root it does not know and for XML that
+                    // does not read.
+                    MessageBox.Show("Unknown file format.");
+                    return;
+                }
                 SessionOpened = true;
                 Console.WriteLine("Simulator → Simulation session: " + openFileDialog1.FileName + " loaded.\n");
             }
@@ -2521,8 +2534,8 @@ namespace xWaveSimulator
                         {
                             // Calibration scales are stored inverted, e.g. a dxm scale of 1000
                             // becomes 0.001. They are taken in enumeration order and indexed by
-                            // channel below, so there must be at least one entry per MiniSEED
-                            // channel.
+                            // channel below; a MiniSEED channel past the last entry is left as
+                            // without a dxm file.
                             scales.Add(1.0/item.Value.Scale);
                             offsets.Add(item.Value.Offset);
                         }
@@ -2543,7 +2556,7 @@ namespace xWaveSimulator
                 {
                     sensor.Channels.Add(new Channel());
                     sensor.Channels[i].SPS = (ushort)MsData[i].SampleRate;
-                    if (haveMetadataFile)
+                    if (haveMetadataFile && i < scales.Count)
                     {
                         sensor.Channels[i].Scale = scales[i];
                         sensor.Channels[i].Offset = (float)offsets[i];
@@ -2576,7 +2589,7 @@ namespace xWaveSimulator
                     for (var i = 0; i < sensor.AsciiBuffer.Length; i++)
                     {
                         sensor.AsciiBuffer[i] =
-                            lines[i + 4].Split(',').Select(double.Parse).ToArray();
+                            lines[i + 4].Split(',').Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     }
 
                     /* 2147483632 since I am comparing with double, 2147483647 sometimes wrong rounded up */
@@ -2639,6 +2652,12 @@ namespace xWaveSimulator
                     return false;
                 }
                 catch (IOException ex)
+                {
+                    Console.WriteLine("An error occurred while reading the file: " + ex.Message);
+                    return false;
+                }
+                // A value that is not a number, or too few lines or columns.
+                catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException)
                 {
                     Console.WriteLine("An error occurred while reading the file: " + ex.Message);
                     return false;

@@ -30,6 +30,11 @@ namespace xWaveSimulator
         [XmlIgnore] public bool Received_TS_Init { get; set; }
         [XmlIgnore] public bool Received_MissingReguest { get; set; }
         [XmlIgnore] public byte Received_PONG_Value { get; set; }
+
+        /// <summary>
+        /// Send time in Unix ms of this sensor's timed ping (index 4), read when its PONG comes.
+        /// </summary>
+        [XmlIgnore] public ulong PingSeentAt { get; set; }
         [XmlIgnore] public uint Received_Missing_Value { get; set; }
 
         /// <summary>

@@ -17,7 +17,8 @@ namespace xWaveSimulator.Tests
 
         /// <summary>
         /// Job 7: a channel's sine is edited through its row, but a frequency out of range is
-        /// refused with the helper's message and the old value stays.
+        /// refused with the helper's message and the old value stays; a machine that writes a
+        /// decimal comma has its value checked as the same number.
         /// </summary>
         [Fact]
         public void FrequencyIsCheckedAndKept()
@@ -32,6 +33,12 @@ namespace xWaveSimulator.Tests
             Simulator.WaitFor(() => sensor.Channels[1].SineGen.Frequency == 12.5, 5, "the frequency was not set");
             sim.Edit(sim.Row("S01_Ch2", "SPS"), (ushort)100);
             Simulator.WaitFor(() => sensor.Channels[1].SPS == 100, 5, "the SPS was not set");
+
+            Simulator.InCulture("de-DE", () =>
+            {
+                sim.Edit(sim.Row("S01_Ch2", "SineGen", "Frequency"), 100.5);
+                Simulator.WaitFor(() => sensor.Channels[1].SineGen.Frequency == 100.5, 5, "100.5 was refused");
+            });
         }
 
         /// <summary>
@@ -108,17 +115,32 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
-        /// Job 7: Data From File with an ASCII file takes its channels, SPS and lengths.
+        /// Job 7: Data From File with an ASCII file takes its channels, SPS, lengths and decimal
+        /// samples, on a machine that writes a decimal comma too; a file with a value that is not
+        /// a number, or a row too short, is refused and the grid shows the sine again.
         /// </summary>
         [Fact]
         public void DataFromAsciiFile()
         {
-            var sensor = sim.SensorFromFile("FILE00000002", "test.ascii");
+            foreach (string row in new[] { "1,x", "1" })
+            {
+                string bad = Path.Combine(sim.WorkDir, "bad.ascii");
+                File.WriteAllText(bad, "CH1,CH2\n10,10\n30,30\n1,1\n" + row + "\n");
+                var failing = Simulator.NewSensor("FILE00000003");
+                sim.SetSensors(failing);
+                sim.Edit(sim.Row("S01_Datasimtype"), DataSimType.DataFromFile);
+                sim.AnswerFileDialog(bad);
+                Simulator.WaitFor(() => failing.Datasimtype == DataSimType.SineWave && DataSimType.SineWave.Equals(sim.Row("S01_Datasimtype").Value), 5, "the grid did not show the sine again");
+            }
+
+            Sensor sensor = null;
+            Simulator.InCulture("de-DE", () => sensor = sim.SensorFromFile("FILE00000002", "test.ascii"));
             Assert.Equal(FileTypes.Ascii, sensor.FileTypeOpened);
             Assert.Equal(new ushort[] { 10, 10 }, sensor.Channels.Select(c => c.SPS));
             Assert.Equal(new[] { 30, 30 }, sensor.Simulation.AsciiLength);
             Assert.Equal(3, sensor.Siminfo.SimLoopInSeconds);
             Assert.Equal(-16 * 134217727.0, sensor.AsciiBuffer[0][0]);
+            Assert.Equal(2147483632.0 / 0.5, sensor.Channels[1].Scale);
         }
 
         /// <summary>

@@ -67,11 +67,20 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
-        /// Job 9: a file of the older ArrayOfSensor form opens too, with no broker.
+        /// Job 9: a file of the older ArrayOfSensor form opens too, with no broker; a file of no
+        /// known form is refused with a message and no session is opened.
         /// </summary>
         [Fact]
-        public void OpenOlderArrayOfSensorFile()
+        public void OpenOlderArrayOfSensorFileAndRefuseUnknown()
         {
+            string notes = Path.Combine(sim.WorkDir, "notes.sim");
+            File.WriteAllText(notes, "hello\nworld\n");
+            sim.Click("openSimulationSetupToolStripMenuItem");
+            sim.AnswerFileDialog(notes);
+            Assert.Equal("Unknown file format.", sim.AnswerMessageBox());
+            Assert.False(sim.Form.SessionOpened);
+            Assert.DoesNotContain("notes.sim loaded", sim.Log);
+
             string path = Path.Combine(sim.WorkDir, "old.sim");
             using (var writer = new StreamWriter(path))
                 new XmlSerializer(typeof(List<Sensor>), new XmlRootAttribute("ArrayOfSensor")).Serialize(writer, new List<Sensor> { Simulator.NewSensor("OLD000000001") });

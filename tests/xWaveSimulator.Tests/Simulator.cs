@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -137,6 +138,23 @@ namespace xWaveSimulator.Tests
                 if (sw.Elapsed.TotalSeconds > seconds)
                     throw new TimeoutException(what());
                 Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Runs an action with every thread of the program in a culture, as on a machine set to
+        /// it; "de-DE" writes 12.4 as "12,4".
+        /// </summary>
+        public static void InCulture(string name, Action action)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(name);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
         }
 

@@ -20,10 +20,11 @@ namespace xWaveSimulator.Tests
 
         /// <summary>
         /// Job 11: announcement, CMD D, time sync and CMD 1, then one packet a second with the
-        /// header Form1 writes and the sine samples; a heartbeat every 5 s; Stop ends the tasks.
+        /// header Form1 writes and the sine samples; a heartbeat every 5 s, whose fields keep
+        /// their places on a machine that writes a decimal comma; Stop ends the tasks.
         /// </summary>
         [Fact]
-        public void HandshakeThenUncompressedSinePackets()
+        public void HandshakeThenUncompressedSinePackets() => Simulator.InCulture("de-DE", () =>
         {
             sim.SetSensors(Simulator.NewSensor("SINE000000001"));
             int mark = sim.Mark();
@@ -42,12 +43,14 @@ namespace xWaveSimulator.Tests
             string second = sim.WaitForVoyager(mark, l => l.StartsWith("DATA SINE000000001 ") && l != first);
             Assert.Equal((Field(first, "counter") + 1) % 256, Field(second, "counter"));
             Assert.Equal(Field(first, "time") + 1, Field(second, "time"));
-            Assert.EndsWith("\"00000000\"]}", sim.WaitForVoyager(mark, l => l.StartsWith("HB SINE000000001 "), 8).Replace(" ", ""));
+            string hb = sim.WaitForVoyager(mark, l => l.StartsWith("HB SINE000000001 "), 8).Replace(" ", "");
+            Assert.EndsWith("\"00000000\"]}", hb);
+            Assert.Contains(",12.4,\"0.0\",", hb);
             Assert.Equal("Streaming", sim.Text("statusLabel"));
 
             sim.StopStreaming();
             Assert.Contains("Simulator → All sensors ended simulation.", sim.Log);
-        }
+        });
 
         /// <summary>
         /// Job 11: compressed packets of a sine and of the ASCII file decode back to the samples

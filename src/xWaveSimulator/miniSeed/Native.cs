@@ -93,7 +93,8 @@ namespace xWaveSimulator.miniSeed
             // The calibration file shares the data file's base name, e.g. "x.mseed" becomes
             // "x.dxm".
             var calFile = Path.ChangeExtension(fullFileName, ".dxm");
-            if (File.Exists(calFile))
+            // An empty calibration file counts as none.
+            if (File.Exists(calFile) && new FileInfo(calFile).Length > 0)
             {
                 double[] calibration;
                 var root = new Root();
@@ -109,12 +110,16 @@ namespace xWaveSimulator.miniSeed
                         {
                             var dxmData = System.Text.Json.JsonSerializer.Deserialize<dxmMetaData>(content);
                             // Channel keys are the decimal index strings "0", "1" and so on. Entry
-                            // j calibrates list[j] in ReadMiniSeed's order.
-                            for (int j = 0; j < dxmData.TotalChannels; j++)
+                            // j calibrates list[j] in ReadMiniSeed's order; a channel without an
+                            // entry keeps scale 1 and offset 0.
+                            for (int j = 0; j < list.Length; j++)
                             {
-                                Calibration result = new Calibration();
-                                result.Offset = dxmData.Calibration[j.ToString()].Offset;
-                                result.Scale = dxmData.Calibration[j.ToString()].Scale;
+                                Calibration result = new Calibration { Scale = 1 };
+                                if (dxmData.Calibration.TryGetValue(j.ToString(), out var entry))
+                                {
+                                    result.Offset = entry.Offset;
+                                    result.Scale = entry.Scale;
+                                }
                                 root.calibration.Add(result);
 
 
@@ -138,9 +143,9 @@ namespace xWaveSimulator.miniSeed
                     {
                         var tokens = new[] { ',', '\n' };
                         var xPart = content.Split(tokens);
-                        // Drops the last token, which is empty when the file ends with a newline.
-                        // For example, "2,0.5\n" gives ["2", "0.5"].
-                        xPart = xPart.Take(xPart.Count() - 1).ToArray();
+                        // Drops the empty tokens, such as the one after a final newline. For
+                        // example, "2,0.5\n" and "2,0.5" both give ["2", "0.5"].
+                        xPart = xPart.Where(x => x.Trim().Length > 0).ToArray();
 
                         // The invariant culture makes '.' the decimal separator regardless of the
                         // machine's locale.
