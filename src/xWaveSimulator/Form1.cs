@@ -2651,13 +2651,8 @@ namespace xWaveSimulator
                     Console.WriteLine("Simulation file not found!");
                     return false;
                 }
-                catch (IOException ex)
-                {
-                    Console.WriteLine("An error occurred while reading the file: " + ex.Message);
-                    return false;
-                }
-                // A value that is not a number, or too few lines or columns.
-                catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException)
+                // Also a value that is not a number, or too few lines or columns.
+                catch (Exception ex) when (ex is IOException || ex is FormatException || ex is IndexOutOfRangeException)
                 {
                     Console.WriteLine("An error occurred while reading the file: " + ex.Message);
                     return false;
