@@ -43,7 +43,7 @@ namespace xWaveSimulator
         public uint numberOfSensors;
         public uint numberOfMaxID;
 
-        public ulong PingSeentAt;
+        public ulong PingSentAt;
         /// <summary>
         /// Offset in ms added to local time to get server time.
         /// </summary>
@@ -108,20 +108,20 @@ namespace xWaveSimulator
         private RadMenuItem mnuHelp;
         private RadMenuItem mnuAbout;
         private RadContextMenu sensorsMenu;
-        private RadMenuItem rcuCopy;
+        private RadMenuItem rcmCopy;
         private RadMenuSeparatorItem toolStripSeparator3;
         private RadMenuItem rcmAdd;
         private RadMenuItem rcmDuplicate;
         private RadMenuSeparatorItem toolStripSeparator4;
-        private RadMenuItem rcuDelete;
+        private RadMenuItem rcmDelete;
         private RadMenuItem rcmSettings;
         private NotifyIcon notifyIcon1;
         private ContextMenuStrip ctxTrayMenu;
         private ToolStripMenuItem mnuTrayShow;
-        private ToolStripSeparator mnuTrySep1;
+        private ToolStripSeparator mnuTraySep1;
         private ToolStripMenuItem mnuTrayConnect;
         private ToolStripMenuItem mnuTrayStart;
-        private ToolStripSeparator mnuTrySep2;
+        private ToolStripSeparator mnuTraySep2;
         private ToolStripMenuItem mnuTrayExit;
         private LightVisualElement ledIndicator;
         private RadLabelElement statusLabel;
@@ -894,7 +894,7 @@ namespace xWaveSimulator
                     if (sentping == 4)
                     {
                         var timeSent = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                        sensorList[sensorIndex].Simulation.PingSeentAt = timeSent;
+                        sensorList[sensorIndex].Simulation.PingSentAt = timeSent;
                     }
                     ping[0] = sentping;
                     if (_debugPrint) Console.WriteLine($"Play_PingPong → sending PING index {sentping} on topic {pingTopic}");
@@ -976,7 +976,7 @@ namespace xWaveSimulator
             sensor.Simulation.Received_CMD_ONE = false;
             sensor.Simulation.Received_CMD_ZERO = false;
             sensor.Simulation.Received_CMD_SIX = false;
-            sensor.Simulation.Received_MissingReguest = false;
+            sensor.Simulation.Received_MissingRequest = false;
             sensor.Simulation.Streaming = false;
             Console.WriteLine("Sensor[" + sensor.UID + "] → ENTER (starting) – flags cleared");
             try  {
@@ -1257,7 +1257,7 @@ namespace xWaveSimulator
                         await client.EnqueueAsync(hbMessage);
                     }
                     // missing
-                    if (sensorList[sensorIndex].Simulation.Received_MissingReguest)
+                    if (sensorList[sensorIndex].Simulation.Received_MissingRequest)
                     {
                         // The Missing ACK is 5 bytes: 0x04 followed by the requested value in
                         // machine byte order.
@@ -1273,7 +1273,7 @@ namespace xWaveSimulator
                             .WithRetainFlag(false)
                             .Build();
                         await client.EnqueueAsync(missingMessage);
-                        sensorList[sensorIndex].Simulation.Received_MissingReguest = false;
+                        sensorList[sensorIndex].Simulation.Received_MissingRequest = false;
                     }
                     // Every 12th second a periodic time sync runs inline. The loop waits for all
                     // its pongs before building that second's data, so that packet goes out late.
@@ -1544,11 +1544,11 @@ namespace xWaveSimulator
                     byte pong = payload.Length > 0 ? payload[0] : (byte)0;
                     sensor.Simulation.Received_PONG_Value = pong;
                     // Only the PONG for ping index 4 is timed, because Play_PingPong stamps the
-                    // sensor's PingSeentAt just before sending that ping.
+                    // sensor's PingSentAt just before sending that ping.
                     if (pong == 4)
                     {
                         var timeRecv = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                        var timeSent = sensor.Simulation.PingSeentAt;
+                        var timeSent = sensor.Simulation.PingSentAt;
                         // Half the round trip is taken as the one-way delay, and the int cast
                         // happens before the division. Example: a ping sent at 1000 ms and
                         // answered at 1040 ms gives rtt 20. A server time of 5000 then becomes
@@ -1584,7 +1584,7 @@ namespace xWaveSimulator
                 // …/Missing
                 if (topic.Contains("/Missing"))
                 {
-                    sensor.Simulation.Received_MissingReguest = true;
+                    sensor.Simulation.Received_MissingRequest = true;
                     // A Missing request needs at least 4 payload bytes. The sensor task echoes the
                     // value back on Missing/ACK.
                     sensor.Simulation.Received_Missing_Value = BitConverter.ToUInt32(payload, 0);
@@ -1740,7 +1740,7 @@ namespace xWaveSimulator
         private void dataGridView1_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
         }
-        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
+        private void mnuHelp_Click(object sender, EventArgs e)
         {
         }
         public static void SerializeToFile(object obj, string filePath)
@@ -2352,12 +2352,12 @@ namespace xWaveSimulator
             mnuDuplicate.PerformClick();
         }
 
-        private void rcuDelete_Click(object sender, EventArgs e)
+        private void rcmDelete_Click(object sender, EventArgs e)
         {
             mnuDelete.PerformClick();
         }
 
-        private void rcuCopy_Click(object sender, EventArgs e)
+        private void rcmCopy_Click(object sender, EventArgs e)
         {
             if (gSelectedSensorIndex < 0 || gSelectedSensorIndex >= sensorList.Count)
             {
@@ -2892,20 +2892,20 @@ namespace xWaveSimulator
             mnuHelp = new RadMenuItem();
             mnuAbout = new RadMenuItem();
             sensorsMenu = new RadContextMenu(components);
-            rcuCopy = new RadMenuItem();
+            rcmCopy = new RadMenuItem();
             toolStripSeparator3 = new RadMenuSeparatorItem();
             rcmAdd = new RadMenuItem();
             rcmDuplicate = new RadMenuItem();
             toolStripSeparator4 = new RadMenuSeparatorItem();
-            rcuDelete = new RadMenuItem();
+            rcmDelete = new RadMenuItem();
             rcmSettings = new RadMenuItem();
             notifyIcon1 = new NotifyIcon(components);
             ctxTrayMenu = new ContextMenuStrip(components);
             mnuTrayShow = new ToolStripMenuItem();
-            mnuTrySep1 = new ToolStripSeparator();
+            mnuTraySep1 = new ToolStripSeparator();
             mnuTrayConnect = new ToolStripMenuItem();
             mnuTrayStart = new ToolStripMenuItem();
-            mnuTrySep2 = new ToolStripSeparator();
+            mnuTraySep2 = new ToolStripSeparator();
             mnuTrayExit = new ToolStripMenuItem();
             openFileDialog1 = new RadOpenFileDialog();
             saveFileDialog1 = new RadSaveFileDialog();
@@ -3159,7 +3159,7 @@ namespace xWaveSimulator
             mnuHelp.Items.AddRange(new RadItem[] { mnuAbout });
             mnuHelp.Name = "mnuHelp";
             mnuHelp.Text = "Help";
-            mnuHelp.Click += exitToolStripMenuItem_Click;
+            mnuHelp.Click += mnuHelp_Click;
             // 
             // mnuAbout
             // 
@@ -3177,13 +3177,13 @@ namespace xWaveSimulator
             // 
             // sensorsMenu
             // 
-            sensorsMenu.Items.AddRange(new RadItem[] { rcuCopy, rcmSettings, toolStripSeparator3, rcmAdd, rcmDuplicate, toolStripSeparator4, rcuDelete });
+            sensorsMenu.Items.AddRange(new RadItem[] { rcmCopy, rcmSettings, toolStripSeparator3, rcmAdd, rcmDuplicate, toolStripSeparator4, rcmDelete });
             // 
-            // rcuCopy
+            // rcmCopy
             // 
-            rcuCopy.Name = "rcuCopy";
-            rcuCopy.Text = "Copy Sensor ID";
-            rcuCopy.Click += rcuCopy_Click;
+            rcmCopy.Name = "rcmCopy";
+            rcmCopy.Text = "Copy Sensor ID";
+            rcmCopy.Click += rcmCopy_Click;
             // 
             // toolStripSeparator3
             // 
@@ -3207,11 +3207,11 @@ namespace xWaveSimulator
             toolStripSeparator4.Name = "toolStripSeparator4";
             toolStripSeparator4.TextAlignment = System.Drawing.ContentAlignment.MiddleLeft;
             // 
-            // rcuDelete
+            // rcmDelete
             // 
-            rcuDelete.Name = "rcuDelete";
-            rcuDelete.Text = "Delete This Sensor";
-            rcuDelete.Click += rcuDelete_Click;
+            rcmDelete.Name = "rcmDelete";
+            rcmDelete.Text = "Delete This Sensor";
+            rcmDelete.Click += rcmDelete_Click;
             // 
             // rcmSettings
             // 
@@ -3229,7 +3229,7 @@ namespace xWaveSimulator
             // 
             // ctxTrayMenu
             // 
-            ctxTrayMenu.Items.AddRange(new ToolStripItem[] { mnuTrayShow, mnuTrySep1, mnuTrayConnect, mnuTrayStart, mnuTrySep2, mnuTrayExit });
+            ctxTrayMenu.Items.AddRange(new ToolStripItem[] { mnuTrayShow, mnuTraySep1, mnuTrayConnect, mnuTrayStart, mnuTraySep2, mnuTrayExit });
             ctxTrayMenu.Name = "ctxTrayMenu";
             ctxTrayMenu.Size = new Size(171, 104);
             // 
@@ -3241,10 +3241,10 @@ namespace xWaveSimulator
             mnuTrayShow.Text = "Show";
             mnuTrayShow.Click += mnuTrayShow_Click;
             // 
-            // mnuTrySep1
+            // mnuTraySep1
             // 
-            mnuTrySep1.Name = "mnuTrySep1";
-            mnuTrySep1.Size = new Size(167, 6);
+            mnuTraySep1.Name = "mnuTraySep1";
+            mnuTraySep1.Size = new Size(167, 6);
             // 
             // mnuTrayConnect
             // 
@@ -3260,10 +3260,10 @@ namespace xWaveSimulator
             mnuTrayStart.Text = "Start Simulation";
             mnuTrayStart.Click += mnuTrayStart_Click;
             // 
-            // mnuTrySep2
+            // mnuTraySep2
             // 
-            mnuTrySep2.Name = "mnuTrySep2";
-            mnuTrySep2.Size = new Size(167, 6);
+            mnuTraySep2.Name = "mnuTraySep2";
+            mnuTraySep2.Size = new Size(167, 6);
             // 
             // mnuTrayExit
             // 

@@ -80,7 +80,7 @@ namespace xWaveSimulator
             this.btnUpdate.ForeColor = System.Drawing.Color.Black;
             this.btnUpdate.Name = "btnUpdate";
             this.btnUpdate.UseVisualStyleBackColor = true;
-            this.btnUpdate.Click += new System.EventHandler(this.btnAddSensor_Click);
+            this.btnUpdate.Click += new System.EventHandler(this.btnUpdate_Click);
             // 
             // cbDeviceType
             // 

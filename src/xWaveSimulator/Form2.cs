@@ -61,7 +61,7 @@ namespace xWaveSimulator
         /// On a modal form, assigning DialogResult closes it and makes ShowDialog return this
         /// value.
         /// </summary>
-        private void btnAddSensor_Click(object sender, EventArgs e)
+        private void btnUpdate_Click(object sender, EventArgs e)
         {
             //Set the dialog result to OK
             this.DialogResult = DialogResult.OK;

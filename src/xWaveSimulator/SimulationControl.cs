@@ -28,13 +28,13 @@ namespace xWaveSimulator
         [XmlIgnore] public bool Received_CMD_ONE { get; set; }
         [XmlIgnore] public bool Received_CMD_SIX { get; set; }
         [XmlIgnore] public bool Received_TS_Init { get; set; }
-        [XmlIgnore] public bool Received_MissingReguest { get; set; }
+        [XmlIgnore] public bool Received_MissingRequest { get; set; }
         [XmlIgnore] public byte Received_PONG_Value { get; set; }
 
         /// <summary>
         /// Send time in Unix ms of this sensor's timed ping (index 4), read when its PONG comes.
         /// </summary>
-        [XmlIgnore] public ulong PingSeentAt { get; set; }
+        [XmlIgnore] public ulong PingSentAt { get; set; }
         [XmlIgnore] public uint Received_Missing_Value { get; set; }
 
         /// <summary>

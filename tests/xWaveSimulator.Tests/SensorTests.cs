@@ -109,7 +109,7 @@ namespace xWaveSimulator.Tests
             Assert.Equal("Please select a sensor to duplicate!", sim.AnswerMessageBox());
             sim.Click("mnuDelete");
             Assert.Equal("No sensor selected to delete.", sim.AnswerMessageBox());
-            sim.Click("rcuCopy");
+            sim.Click("rcmCopy");
             Assert.Equal("Please select a sensor first!", sim.AnswerMessageBox());
             Assert.Single(sim.Form.sensorList);
         }
@@ -122,7 +122,7 @@ namespace xWaveSimulator.Tests
         {
             sim.SetSensors(Simulator.NewSensor("DEL000000001"), Simulator.NewSensor("DEL000000002"));
             sim.SelectSensor(1);
-            sim.Click("rcuDelete");
+            sim.Click("rcmDelete");
             Assert.Equal("Are you sure you want to delete sensor: DEL000000001?", sim.AnswerMessageBox(DialogResult.No));
             Assert.Equal(2, sim.Form.sensorList.Count);
             sim.Click("btnDelete");
@@ -140,7 +140,7 @@ namespace xWaveSimulator.Tests
         {
             sim.SetSensors(Simulator.NewSensor("COPY00000001"), Simulator.NewSensor("COPY00000002"));
             sim.SelectSensor(2);
-            sim.Click("rcuCopy");
+            sim.Click("rcmCopy");
             Simulator.WaitFor(() => sim.Ui(() => Clipboard.GetText()) == "COPY00000002", 10, "the UID is not on the clipboard");
         }
 

@@ -14,11 +14,11 @@ namespace xWaveSimulator.miniSeed
 
         internal int Length => Data.Count;
 
-        internal void AppendData(double[]? data1)
+        internal void AppendData(double[]? data)
         {
-            if (data1 != null)
+            if (data != null)
             {
-                Data.AddRange(data1);
+                Data.AddRange(data);
             }
         }
 
@@ -29,11 +29,11 @@ namespace xWaveSimulator.miniSeed
             StartTime = 0;
         }
 
-        internal MiniSeedData(double[]? data1, double sampleRate1, Int64 startTime1) : this()
+        internal MiniSeedData(double[]? data, double sampleRate, Int64 startTime) : this()
         {
-            AppendData(data1);
-            SampleRate = sampleRate1;
-            StartTime = startTime1;
+            AppendData(data);
+            SampleRate = sampleRate;
+            StartTime = startTime;
         }
 
         /// <summary>
