@@ -189,7 +189,7 @@ public class DxPropertyGridHelper
         while (top.Parent is PropertyGridItem pg)
             top = pg;
 
-        /* ---- Condition 2: Sub-item of Channel1 or Channel2  ---------------------- */
+        /* ---- Sub-item of a channel ---------------------------------------------- */
         if (top.Value is xWaveSimulator.Channel)
         {
             // Top names look like "S2_Ch..." with a 1-based sensor number, so "S2" maps to index 1
