@@ -435,8 +435,7 @@ namespace xWaveSimulator
 
                 UIThread(() =>
                 {
-                    bool _normal = ManualDisconnect ? true : false;
-                    ConnectionButton_UI(false, _normal);
+                    ConnectionButton_UI(false, ManualDisconnect);
                     ManualDisconnect = false;
                     StartButton_UI(false);
                 });
@@ -685,11 +684,9 @@ namespace xWaveSimulator
             {
                 dataBuf[index++] = (byte)(SPSs[i] & 0xFF);
                 dataBuf[index++] = (byte)(SPSs[i] >> 8);
-                var scale = scales[i];
-                var offset = offsets[i];
-                Buffer.BlockCopy(BitConverter.GetBytes(scale), 0, dataBuf, index, 8);
+                Buffer.BlockCopy(BitConverter.GetBytes(scales[i]), 0, dataBuf, index, 8);
                 index += 8;
-                Buffer.BlockCopy(BitConverter.GetBytes(offset), 0, dataBuf, index, 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(offsets[i]), 0, dataBuf, index, 4);
                 index += 4;
             }
             // Return only the used portion of dataBuf as a new array
@@ -712,7 +709,7 @@ namespace xWaveSimulator
             {
                 int[] int_values = new int[(int)MSdata[channelIndex].SampleRate];
                 num_of_integer_samples = (int)MSdata[channelIndex].SampleRate;
-                for (int i = 0; i < (int)num_of_integer_samples; i++)
+                for (int i = 0; i < num_of_integer_samples; i++)
                 {
                     // Each channel's sample count must be a whole multiple of its rate. Example:
                     // 6000 samples at 100 SPS are read as 0..99, 100..199, … 5900..5999, then
@@ -740,7 +737,7 @@ namespace xWaveSimulator
             {
                 int num_of_integer_samples = sensorList[sensorIndex].Channels[channelIndex].SPS;
                 int[] int_values = new int[num_of_integer_samples];
-                for (int i = 0; i < (int)num_of_integer_samples; i++)
+                for (int i = 0; i < num_of_integer_samples; i++)
                 {
                     int_values[i] = (int)sensorList[sensorIndex].AsciiBuffer[sensorList[sensorIndex].Simulation.MiniseedRoll[channelIndex]++][channelIndex];
                     if (sensorList[sensorIndex].Simulation.MiniseedRoll[channelIndex] >= sensorList[sensorIndex].Simulation.AsciiLength[channelIndex])
@@ -762,7 +759,7 @@ namespace xWaveSimulator
             {
                 int[] int_values = new int[channel.SPS];
                 int num_of_integer_samples = channel.SPS;
-                for (int i = 0; i < (int)num_of_integer_samples; i++)
+                for (int i = 0; i < num_of_integer_samples; i++)
                 {
                     int_values[i] = (int)noiseGen[channelIndex].NextSample();
                 }
@@ -785,7 +782,7 @@ namespace xWaveSimulator
             {
                 int[] int_values = new int[channel.SPS];
                 int num_of_integer_samples = channel.SPS;
-                for (int i = 0; i < (int)num_of_integer_samples; i++)
+                for (int i = 0; i < num_of_integer_samples; i++)
                 {
                     int_values[i] = (int)((sensorList[sensorIndex].Channels[channelIndex].SineGen.Amplitude *
                                      Math.Sin((2.0 * Math.PI * sensorList[sensorIndex].Channels[channelIndex].SineGen.Timeroll *
@@ -893,8 +890,7 @@ namespace xWaveSimulator
                     // in OnApplicationMessageReceived.
                     if (sentping == 4)
                     {
-                        var timeSent = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                        sensorList[sensorIndex].Simulation.PingSentAt = timeSent;
+                        sensorList[sensorIndex].Simulation.PingSentAt = (ulong)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                     }
                     ping[0] = sentping;
                     if (_debugPrint) Console.WriteLine($"Play_PingPong → sending PING index {sentping} on topic {pingTopic}");
@@ -1150,8 +1146,7 @@ namespace xWaveSimulator
                 // deltaTime from the initial sync shifts all of this sensor's timestamps onto
                 // server time.
                 var prevunixTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + deltaTime;
-                long unixTime;
-                unixTime = prevunixTime;
+                long unixTime = prevunixTime;
                 // LastRestart is the streaming start time in whole seconds and is reported in
                 // every heartbeat.
                 sensorList[sensorIndex].Simulation.LastRestart = (uint)(unixTime / 1000);
@@ -1292,7 +1287,7 @@ namespace xWaveSimulator
                         // one packet per sensor per second, aligned to seconds corrected by
                         // deltaTime.
                         await Task.Delay(1, token);
-                        unixTime = (long)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + deltaTime;
+                        unixTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + deltaTime;
 
                     } while ((unixTime / 1000) == (prevunixTime / 1000));
                     prevunixTime = unixTime;                        
@@ -1380,7 +1375,7 @@ namespace xWaveSimulator
                                         cdata[11] = cdata[7];
                                         cdata[12] = 0;
                                         cdata[13] = (byte)(results & 0xFF);
-                                        cdata[14] = (byte)(((results) >> 8) & 0xFF);
+                                        cdata[14] = (byte)((results >> 8) & 0xFF);
                                         BitConverter.GetBytes((UInt32)((unixTime - 1000) / 1000)).CopyTo(cdata, 15);
                                         finalsize = results + 7 + 12;
                                     }
@@ -1857,7 +1852,7 @@ namespace xWaveSimulator
         {
             // Disconnect_From_Broker returns at its first await, but it stops the simulation
             // before that, so the wait below only covers the sensor tasks finishing.
-            if (btnConnect.Text != (string)"Connect") Disconnect_From_Broker();
+            if (btnConnect.Text != "Connect") Disconnect_From_Broker();
             while(SimulationEnded == false) Thread.Sleep(10);
             sensorList.Clear();
             SessionOpened = false;
@@ -1873,7 +1868,7 @@ namespace xWaveSimulator
         }
         private void closeSimulationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (btnStart.Text == (string)"Stop")
+            if (btnStart.Text == "Stop")
             {
                 MessageBox.Show("Please Stop the simulation first!!!");
                 return;
@@ -2039,7 +2034,7 @@ namespace xWaveSimulator
                 Console.WriteLine("Simulator → Please connect to broker first.");
                 return;
             }
-            if (btnStart.Text == (string)"Start")
+            if (btnStart.Text == "Start")
             {
                 _shouldAutoRestartStreaming = true;  // allow restart on reconnect
                 await Start_Simulation();
@@ -2424,11 +2419,10 @@ namespace xWaveSimulator
                         default: typeChar = '0'; break;
                     }
                     // Modules: one char per cbModuleX
-                    var ctrlsx = new[] { f.cbModule1, f.cbModule2, f.cbModule3, f.cbModule4, f.cbModule5, f.cbModule6, f.cbModule7 };
                     var chars = new char[7];
                     for (int i = 0; i < 7; i++)
                     {
-                        int idx = ctrlsx[i].SelectedIndex;          // 0..17
+                        int idx = ctrls[i].SelectedIndex;          // 0..17
                         chars[i] = CharFromModuleIndex(idx);       // '0','A'..'P','Z'
                     }
                     // 8 characters: device type + 7 modules
@@ -2541,8 +2535,7 @@ namespace xWaveSimulator
                         }
                     }
                 }
-                MiniSeedData[] MsData = null;
-                MsData = Native.ReadMiniSeed(filePath);
+                MiniSeedData[] MsData = Native.ReadMiniSeed(filePath);
                 if (MsData == null || MsData.Length == 0)
                 {
                     MessageBox.Show("Error reading Miniseed File.");
@@ -2636,7 +2629,7 @@ namespace xWaveSimulator
                         // The factor becomes the channel scale sent in the announcement, so the
                         // announced scale matches what was applied to the samples.
                         sensor.Channels[i].Scale = poscale[i];
-                        sensor.Channels[i].Offset = (float)0.0;
+                        sensor.Channels[i].Offset = 0;
                     }
                     sensor.NumberOfChannels = (byte)(numChannels);
                     // The loop length comes from channel 0 only, e.g. 12000 samples at 200 SPS

@@ -164,8 +164,7 @@ namespace xWaveSimulator.miniSeed
 
                     for (var i = 0; i < list.Length; i++)
                     {
-                        double[] item;
-                        item = list[i].ToArray(length);
+                        double[] item = list[i].ToArray(length);
                         if (item != null)
                         {
                             for (int j = 0; j < item.Length; j++)
@@ -186,8 +185,7 @@ namespace xWaveSimulator.miniSeed
                 // length.
                 for (var i = 0; i < list.Length; i++)
                 {
-                    double[] item;
-                    item = list[i].ToArray(length);
+                    double[] item = list[i].ToArray(length);
                     if (item != null)
                     {
                         for (int j = 0; j < item.Length; j++)
@@ -219,7 +217,6 @@ namespace xWaveSimulator.miniSeed
             // Dictionary Key: SourceName; Value: Data
             var dic = new Dictionary<string, MiniSeedData>();
 
-            ret = 0;
             // The native reader keeps its position in pMsr between calls. Any nonzero ret ends the
             // loop, whether it marks the end of the file or an error.
             while (ret == 0)
