@@ -1021,7 +1021,7 @@ namespace xWaveSimulator
                     float[] offset = new float[numofch];
                     for (int ii = 0; ii < numofch; ii++)
                     {
-                        SPS[ii] = (ushort)(sensorList[sensorIndex].Channels[ii].SPS);
+                        SPS[ii] = sensorList[sensorIndex].Channels[ii].SPS;
                         scale[ii] = sensorList[sensorIndex].Channels[ii].Scale;
                         offset[ii] = sensorList[sensorIndex].Channels[ii].Offset;
                     }
