@@ -43,7 +43,6 @@ namespace xWaveSimulator
         public uint numberOfSensors;
         public uint numberOfMaxID;
 
-        public ulong PingSentAt;
         /// <summary>
         /// Offset in ms added to local time to get server time.
         /// </summary>
