@@ -67,9 +67,11 @@ namespace MQTTnet
             return this;
         }
 
+        /// <summary>
+        /// The level is not kept: subscriptions ask for QoS 0.
+        /// </summary>
         public MqttTopicFilterBuilder WithQualityOfServiceLevel(MqttQualityOfServiceLevel level)
         {
-            _filter.QualityOfServiceLevel = level;
             return this;
         }
 
@@ -88,7 +90,6 @@ namespace MQTTnet.Packets
     public class MqttTopicFilter
     {
         public string Topic { get; internal set; }
-        public MqttQualityOfServiceLevel QualityOfServiceLevel { get; internal set; }
     }
 }
 
