@@ -26,7 +26,7 @@ namespace Telerik.WinControls.UI
             set => Item.Name = value;
         }
 
-        public string Text
+        public virtual string Text
         {
             get => Item.Text;
             set => Item.Text = value;
@@ -185,6 +185,21 @@ namespace Telerik.WinControls.UI
         }
 
         public ComboBox.ObjectCollection Items => ((ToolStripComboBox)Item).Items;
+
+        /// <summary>
+        /// A text that no item holds leaves no item selected, so any item can be picked again.
+        /// </summary>
+        public override string Text
+        {
+            get => base.Text;
+            set
+            {
+                var box = (ToolStripComboBox)Item;
+                if (box.FindStringExact(value) < 0)
+                    box.SelectedIndex = -1;
+                base.Text = value;
+            }
+        }
 
         public Color BackColor
         {

@@ -19,9 +19,10 @@ namespace xWaveSimulator.Tests
         }
 
         /// <summary>
-        /// Job 9: New disconnects as the user's Disconnect does; Save with no session file asks
-        /// for a path, again after a cancel; Open brings the same sensors and broker back; Save
-        /// writes to the opened file, and after Save As to that file.
+        /// Jobs 9 and 10: New disconnects as the user's Disconnect does and the remembered broker
+        /// can be picked again; Save with no session file asks for a path, again after a cancel;
+        /// Open brings the same sensors and broker back; Save writes to the opened file, and after
+        /// Save As to that file.
         /// </summary>
         [Fact]
         public void SaveNewOpenAndSaveAs()
@@ -31,6 +32,11 @@ namespace xWaveSimulator.Tests
             sim.Click("closeSimulationToolStripMenuItem");
             Simulator.WaitFor(() => sim.Text("btnConnect") == "Connect" && (string)Simulator.Setting("SimSession") == "", 10, "the session was not closed");
             Assert.Equal(Color.White, sim.Prop<Color>("cbBroker", "BackColor"));
+
+            // the emptied box takes the remembered broker picked from its list, as the list sets it
+            sim.Ui(() => ((System.Windows.Forms.ToolStripComboBox)typeof(Telerik.WinControls.UI.RadItem).GetField("Item", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim.Get<object>("cbBroker"))).SelectedItem = "localhost");
+            sim.Click("btnConnect");
+            Simulator.WaitFor(() => sim.Text("btnConnect") == "Disconnect", 20, "the picked broker was not connected");
 
             var sensor = Simulator.NewSensor("SESS00000001", StreamType.Compressed);
             sensor.Channels[2].SineGen.Amplitude = 123;
